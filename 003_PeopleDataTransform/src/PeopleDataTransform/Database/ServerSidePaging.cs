@@ -1,0 +1,66 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace Database
+{
+	public class ServerSidePaging
+	{
+		private int totalRecordCount = 0;
+		private DataSet resultDataset = null;
+
+		public int TotalRecordCount
+		{
+			get
+			{
+				return totalRecordCount;
+			}
+			set
+			{
+				totalRecordCount = value;
+			}
+		}
+
+		public DataSet ResultDataset
+		{
+			get
+			{
+				return resultDataset;
+			}
+			set
+			{
+				resultDataset = value;
+			}
+		}
+
+		public ServerSidePaging(string sqlTxt, int PageSize, int PageNumber)
+		{
+			SQL Database = new SQL();
+
+            string strCount = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by")).ToLower();
+            strCount = strCount.Replace(strCount.Substring(7, strCount.IndexOf(" from ") - 7), "count(*)");
+
+            
+            strCount = strCount.Replace("n'", "N'");
+            totalRecordCount = Database.ExecuteCount(strCount);
+
+            if (totalRecordCount > 0)
+            {
+                int EndRow = PageNumber * PageSize;
+                int StartRow = EndRow - PageSize + 1;
+                if (EndRow > totalRecordCount) EndRow = totalRecordCount;
+
+                sqlTxt = sqlTxt.ToLower().TrimStart().TrimEnd();
+                int orderByStartPoint = sqlTxt.LastIndexOf("order by");
+                string orderBySubstring = sqlTxt.Substring(orderByStartPoint, sqlTxt.Length - orderByStartPoint);
+                sqlTxt = sqlTxt.Remove(orderByStartPoint);
+                sqlTxt = sqlTxt.Insert(7, "row_number() over (" + orderBySubstring + ") as RowNumber,");
+                sqlTxt = "with PagedDataset as (" + sqlTxt + ") select * from PagedDataset where RowNumber between " + StartRow.ToString() + " and " + EndRow + " order by RowNumber ASC";
+
+                sqlTxt = sqlTxt.Replace("n'", "N'");
+
+                resultDataset = Database.ExecuteDataSet(sqlTxt);
+            }
+		}
+	}
+}
