@@ -35,7 +35,7 @@ namespace AD2PeopleFinderImport
             string photoPath = Path.Combine(Directory.GetCurrentDirectory(), "Photos");
             if (!Directory.Exists(photoPath)) Directory.CreateDirectory(photoPath);
 
-            string magickexe = Path.Combine(new[] {mainPath + "\\magick.exe" });
+            string magickexe = Path.Combine(new[] {mainPath, "magick.exe" });
             bool magick_exists = File.Exists(magickexe);
             if (getPhoto) Console.WriteLine(magickexe + " exists? " + magick_exists.ToString());
             string line = "";
@@ -217,7 +217,7 @@ namespace AD2PeopleFinderImport
             if (dt01.Rows.Count > 0)
             {
                 Console.Write("***** Writing to file... ");
-                string filePath = mainPath + @"\PeopleExport.csv";
+                string filePath = Path.Combine(mainPath, "PeopleExport.csv");
                 DataImporter.ExportToCSV(dt01, filePath);
                 Console.WriteLine("Done");
             }

@@ -162,7 +162,7 @@ namespace CaltaFen
         public static void GetImageThumbnail(int ThumbnailMaxWidth, int ThumbnailMaxHeight, string SourcePath, string TargetPath = "")
         {
             if (TargetPath == "") TargetPath = SourcePath;
-            string ImageMagickConvertPath = Directory.GetCurrentDirectory() + @"\ImageMagickConvert.exe";
+            string ImageMagickConvertPath = Path.Combine(Directory.GetCurrentDirectory(), "ImageMagickConvert.exe");
             Process process = new Process();
 
             process.StartInfo.FileName = ImageMagickConvertPath;
@@ -177,7 +177,7 @@ namespace CaltaFen
         public static void ProcessPhoto(int ThumbnailMaxWidth, int ThumbnailMaxHeight, string SourcePath, string TargetPath = "")
         {
             if (TargetPath == "") TargetPath = SourcePath;
-            string thisPath = Directory.GetCurrentDirectory() + @"\ProcessPhoto.cmd";
+            string thisPath = Path.Combine(Directory.GetCurrentDirectory(), "ProcessPhoto.cmd");
             Process process = new Process();
 
             process.StartInfo.FileName = thisPath;
@@ -913,7 +913,7 @@ namespace CaltaFen
         public static string AppSettingFileContentToString(string FileName)
         {
             string xmlValues = string.Empty;
-            string path = Directory.GetCurrentDirectory() + "\\" + FileName;
+            string path = Path.Combine(Directory.GetCurrentDirectory(), FileName);
             TextReader sr = new StreamReader(path);
             xmlValues = sr.ReadToEnd();
             sr.Close();
@@ -1042,7 +1042,7 @@ namespace CaltaFen
             public EmailNotification()
             {
                 //get the setting from the email.config file
-                string fileName = Directory.GetCurrentDirectory() + @"\email.config";
+                string fileName = Path.Combine(Directory.GetCurrentDirectory(), "email.config");
                 var xtr = new XmlTextReader(fileName);
                 xtr.XmlResolver = null;
                 while (xtr.Read())

@@ -136,7 +136,7 @@ namespace CaltaFen.Framework
             if (TargetPath == "")
                 TargetPath = SourcePath;
 
-            string exeName = Directory.GetCurrentDirectory() + "\\ImageMagickConvert.exe";
+            string exeName = Path.Combine(Directory.GetCurrentDirectory(), "ImageMagickConvert.exe");
 
             Process processConvert = new Process();
             processConvert.StartInfo.FileName = exeName;
@@ -153,7 +153,7 @@ namespace CaltaFen.Framework
             if (TargetPath == "")
                 TargetPath = SourcePath;
 
-            string exeName = Directory.GetCurrentDirectory() + "\\ProcessPhoto.cmd";
+            string exeName = Path.Combine(Directory.GetCurrentDirectory(), "ProcessPhoto.cmd");
 
             Process processConvert = new Process();
             processConvert.StartInfo.FileName = exeName;
@@ -843,7 +843,7 @@ namespace CaltaFen.Framework
         {
             string ret = string.Empty;
 
-            string sXMLFile = Directory.GetCurrentDirectory() + "\\" + FileName;
+            string sXMLFile = Path.Combine(Directory.GetCurrentDirectory(), FileName);
 
             TextReader tr = new StreamReader(sXMLFile);
             ret = tr.ReadToEnd();
@@ -1006,7 +1006,7 @@ namespace CaltaFen.Framework
             /// </summary>
             public EmailNotification()
             {
-                string ConfigFile = Directory.GetCurrentDirectory() + "\\email.config";
+                string ConfigFile = Path.Combine(Directory.GetCurrentDirectory(), "email.config");
 
                 XmlTextReader reader = new XmlTextReader(ConfigFile);
                 reader.XmlResolver = null;

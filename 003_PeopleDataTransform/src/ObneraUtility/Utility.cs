@@ -158,7 +158,7 @@ public static class Utility
             TargetPath = SourcePath;
 
         var curPath = Directory.GetCurrentDirectory();
-        string myProcessPath = curPath + @"\ImageMagickConvert.exe";
+        string myProcessPath = Path.Combine(curPath, "ImageMagickConvert.exe");
         
         System.Diagnostics.Process p = new System.Diagnostics.Process();
         p.StartInfo.FileName = myProcessPath;
@@ -176,7 +176,7 @@ public static class Utility
             TargetPath = SourcePath;
         
         var curPath = Directory.GetCurrentDirectory();
-        string myProcessPath = curPath + @"\ProcessPhoto.cmd";
+        string myProcessPath = Path.Combine(curPath, "ProcessPhoto.cmd");
         
         System.Diagnostics.Process p = new System.Diagnostics.Process();
         p.StartInfo.FileName = myProcessPath;
@@ -905,13 +905,56 @@ public static class Utility
 	{
 		string val = string.Empty;
 
-		string fileName = Directory.GetCurrentDirectory() + @"\" + FileName;
+		string fileName = Path.Combine(Directory.GetCurrentDirectory(), FileName);
 
 		TextReader sr = new StreamReader(fileName);
 		val = sr.ReadToEnd();
 		sr.Close();
 		sr.Dispose();
 		return val;
+	}
+
+	/// <summary>
+	/// the application's root folder, ending in a separator
+	/// </summary>
+	public static string GetAppPhysicalRootPath()
+	{
+		string root = AppDomain.CurrentDomain.BaseDirectory;
+		if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()))
+			root += Path.DirectorySeparatorChar;
+		return root;
+	}
+
+	/// <summary>
+	/// read a delimited file into a DataTable; a quoted field may hold the delimiter, its quotes are taken off
+	/// </summary>
+	/// <param name="fileName">file with path</param>
+	/// <param name="firstRowIsHeader">first line holds the column names, else the columns keep their default names</param>
+	/// <param name="delimiter">field delimiter</param>
+	public static DataTable FileToDataTable(string fileName, bool firstRowIsHeader, char delimiter)
+	{
+		DataTable dt = new DataTable();
+		Regex parser = new Regex(Regex.Escape(delimiter.ToString()) + "(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))");
+		bool firstRow = true;
+		foreach (string line in File.ReadAllLines(fileName))
+		{
+			if (line.Trim() == "")
+				continue;
+			string[] fields = parser.Split(line);
+			for (int i = 0; i < fields.Length; i++)
+			{
+				string field = fields[i].Trim();
+				if (field.Length > 1 && field.StartsWith("\"") && field.EndsWith("\""))
+					field = field.Substring(1, field.Length - 2).Replace("\"\"", "\"");
+				fields[i] = field;
+			}
+			while (dt.Columns.Count < fields.Length)
+				dt.Columns.Add(firstRow && firstRowIsHeader ? fields[dt.Columns.Count] : null);
+			if (!(firstRow && firstRowIsHeader))
+				dt.Rows.Add(fields);
+			firstRow = false;
+		}
+		return dt;
 	}
 
 	/// <summary>
@@ -1102,7 +1145,7 @@ public static class Utility
 		public EmailNotification()
 		{
 
-			string fileName = Directory.GetCurrentDirectory() + @"\email.config";
+			string fileName = Path.Combine(Directory.GetCurrentDirectory(), "email.config");
 			XmlTextReader reader = new XmlTextReader(fileName);
 			reader.XmlResolver = null;
 			while (reader.Read())

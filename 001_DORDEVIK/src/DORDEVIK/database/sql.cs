@@ -50,7 +50,7 @@ namespace CaltaFen.Database
             string XMLFilePath = DataProviderXMLFilePath;
 			if(XMLFilePath=="")
 			{	
-				XMLFilePath = Directory.GetCurrentDirectory() + "\\database.config"; //Default path
+				XMLFilePath = Path.Combine(Directory.GetCurrentDirectory(), "database.config"); //Default path
 			}
 			XmlTextReader xmlreader = new XmlTextReader(XMLFilePath); //Gets file name
 			xmlreader.XmlResolver = null;

@@ -58,7 +58,7 @@ namespace Database
             string XMLFilePath = DataProviderXMLFilePath;
             if (XMLFilePath == "")
             {
-                XMLFilePath = Directory.GetCurrentDirectory() + "\\database.config";
+                XMLFilePath = Path.Combine(Directory.GetCurrentDirectory(), "database.config");
             }
 
             XmlTextReader reader = new XmlTextReader(XMLFilePath);

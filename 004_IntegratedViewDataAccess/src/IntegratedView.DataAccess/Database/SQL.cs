@@ -63,7 +63,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
                     //If XML File Path is not supplied; use default Data Configuration file
                     filePath = Utility.GetAppPhysicalRootPath();
 
-                    filePath = filePath.Substring(0, filePath.LastIndexOf("\\")) + "\\AppSettings\\database.config";
+                    filePath = System.IO.Path.Combine(filePath.Substring(0, filePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar)), "AppSettings", "database.config");
                 }
 
                 //2. XmlFile method
