@@ -140,7 +140,7 @@ namespace CaltaFen.Framework
 
             Process processConvert = new Process();
             processConvert.StartInfo.FileName = exeName;
-            processConvert.StartInfo.Arguments = string.Format("\"{0}\" -thumbnail -quality 75 \"{1}x{2}>\" -strip \"{3}\"",
+            processConvert.StartInfo.Arguments = string.Format("\"{0}\" -thumbnail \"{1}x{2}>\" -quality 75 -strip \"{3}\"",
                 SourcePath, ThumbnailMaxWidth.ToString(), ThumbnailMaxHeight.ToString(), TargetPath);
             processConvert.Start();
             processConvert.WaitForExit();

@@ -162,7 +162,7 @@ public static class Utility
         
         System.Diagnostics.Process p = new System.Diagnostics.Process();
         p.StartInfo.FileName = myProcessPath;
-        p.StartInfo.Arguments = string.Format("\"{0}\" -thumbnail -quality 75 \"{1}x{2}>\" -strip \"{3}\"", SourcePath,
+        p.StartInfo.Arguments = string.Format("\"{0}\" -thumbnail \"{1}x{2}>\" -quality 75 -strip \"{3}\"", SourcePath,
             ThumbnailMaxWidth.ToString(), ThumbnailMaxHeight.ToString(), TargetPath);
         p.Start();
 
