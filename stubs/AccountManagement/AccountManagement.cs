@@ -109,11 +109,6 @@ namespace System.DirectoryServices.AccountManagement
 
         public PrincipalContext Context { get; }
 
-        public string DistinguishedName
-        {
-            get { return entry == null ? null : (string)entry.Properties["distinguishedName"].Value; }
-        }
-
         internal static string ObjectClass(Type type)
         {
             var attr = (DirectoryObjectClassAttribute)Attribute.GetCustomAttribute(type, typeof(DirectoryObjectClassAttribute));

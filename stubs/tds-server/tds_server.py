@@ -20,6 +20,7 @@ import struct
 import psycopg2
 
 COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])
+NVARCHAR_MAX = bytes([0xE7, 0xFF, 0xFF]) + COLLATION
 DONE_MORE, DONE_ERROR, DONE_COUNT, DONE_ATTN = 0x01, 0x02, 0x10, 0x20
 
 
@@ -180,7 +181,7 @@ def column_type(oid):
         return bytes([0x6D, 8])
     if oid in DATE_OIDS:
         return bytes([0x6F, 8])
-    return bytes([0xE7, 0xFF, 0xFF]) + COLLATION
+    return NVARCHAR_MAX
 
 
 def encode_value(typeinfo, v):
@@ -190,6 +191,8 @@ def encode_value(typeinfo, v):
             return b"\xff" * 8
         data = str(v).encode("utf-16le")
         return struct.pack("<QI", len(data), len(data)) + data + b"\0\0\0\0" if data else struct.pack("<QI", 0, 0)
+    if t == 0xA5:
+        return b"\xff\xff" if v is None else struct.pack("<H", len(v)) + bytes(v)
     if v is None:
         return b"\0"
     if t == 0x26:
@@ -379,15 +382,10 @@ class Session(socketserver.BaseRequestHandler):
         columns = [(d.name, column_type(d.type_code)) for d in cur.description]
         trancount = result_set([("", bytes([0x26, 4]))], [(0,)], True)
         meta = result_set(columns, [], True)
-        collations = [(i + 1, name, COLLATION if ti[0] == 0xE7 else None, "SQL_Latin1_General_CP1_CI_AS" if ti[0] == 0xE7 else None)
+        shape = [("colid", bytes([0x26, 4])), ("name", NVARCHAR_MAX), ("tds_collation", bytes([0xA5, 5, 0])), ("collation", NVARCHAR_MAX)]
+        collations = [(i + 1, name, COLLATION if ti == NVARCHAR_MAX else None, "SQL_Latin1_General_CP1_CI_AS" if ti == NVARCHAR_MAX else None)
                       for i, (name, ti) in enumerate(columns)]
-        shape = [("colid", bytes([0x26, 4])), ("name", bytes([0xE7, 0xFF, 0xFF]) + COLLATION),
-                 ("tds_collation", bytes([0xA5, 5, 0])), ("collation", bytes([0xE7, 0xFF, 0xFF]) + COLLATION)]
-        rows = b"".join(b"\xD1" + encode_value(shape[0][1], c[0]) + encode_value(shape[1][1], c[1])
-                        + (struct.pack("<H", 5) + c[2] if c[2] else b"\xff\xff") + encode_value(shape[3][1], c[3])
-                        for c in collations)
-        head = struct.pack("<BH", 0x81, len(shape)) + b"".join(struct.pack("<IH", 0, 0x0001) + ti + bvarchar(n) for n, ti in shape)
-        return trancount + meta + head + rows + done(DONE_COUNT | DONE_MORE, len(collations)) + done()
+        return trancount + meta + result_set(shape, collations, True) + done()
 
     def bulk_load(self, payload):
         r = Reader(payload)

@@ -55,7 +55,7 @@ namespace EnterpriseApps.Tests
         [Fact]
         public void EmailNotificationSendsThroughSmtp()
         {
-            string dir = EnterFolder();
+            EnterFolder();
             string s1 = "s001-" + Guid.NewGuid(), s2 = "s002-" + Guid.NewGuid(), s3 = "s003-" + Guid.NewGuid();
 
             var m1 = new Util001.EmailNotification { CC = "c@example.test;;c@example.test", Subject = s1, Body = "Hello team", IsBodyHTML = false, AttachmentFileList = "," + Attachment() + "," };
