@@ -15,7 +15,8 @@ namespace EnterpriseApps.Tests
     [Collection("WorkingFolder")]
     public class SqlTests
     {
-        private const string ConStr = "Server=127.0.0.1,14330;Database=eaapps;User Id=sa;Password=stand-in;";
+        // a pool of one connection: a command that fails must still hand its connection back
+        private const string ConStr = "Server=127.0.0.1,14330;Database=eaapps;User Id=sa;Password=stand-in;Max Pool Size=1;Connect Timeout=3;";
 
         private static void EnterFolder(string config)
         {
@@ -76,6 +77,9 @@ namespace EnterpriseApps.Tests
 
             DataSet page = sql.ExecuteServerSidePaging(2, 3, "SELECT name, val FROM " + t + " ORDER BY val");
             Assert.Equal(new object[] { "Bob", "Cy" }, new[] { page.Tables[0].Rows[0]["name"], page.Tables[0].Rows[1]["name"] });
+            page = sql.ExecuteServerSidePaging(1, 10, "SELECT name, 'Mixed' AS tag FROM " + t + " WHERE val > 20");   // no ORDER BY
+            Assert.Equal(3, page.Tables[0].Rows.Count);
+            Assert.Equal("Mixed", page.Tables[0].Rows[0]["tag"]);
 
             dynamic p = paging("select name, val from " + t + " where name <> N'BOB' order by val desc", 3, 1);
             Assert.Equal(4, (int)p.TotalRecordCount);
@@ -84,10 +88,15 @@ namespace EnterpriseApps.Tests
             p = paging("select name, val from " + t + " where name <> N'BOB' order by val desc", 3, 2);
             Assert.Equal(1, ((DataSet)p.ResultDataset).Tables[0].Rows.Count);
             Assert.Equal("Ann", ((DataSet)p.ResultDataset).Tables[0].Rows[0]["name"]);
+            p = paging("select val from " + t + " where val > 20 order by val", 2, 1);   // the select list recurs in the query
+            Assert.Equal(3, (int)p.TotalRecordCount);
 
             var error = Assert.Throws<SqlException>(() => { sql.ExecuteNonQuery("select * from " + t + "_missing"); });
             Assert.Contains(t + "_missing", error.Errors[0].Message);
             Assert.Equal(1, (int)sql.ExecuteScalarInt("select 1"));
+            Assert.Throws<SqlException>(() => { constrSql.ExecuteCount("select count(*) from " + t + "_missing"); });
+            Assert.Throws<SqlException>(() => { constrSql.ExecuteDetail("select * from " + t + "_missing"); });
+            Assert.Equal(1, (int)constrSql.ExecuteScalarInt("select 1"));
         }
 
         [Fact]

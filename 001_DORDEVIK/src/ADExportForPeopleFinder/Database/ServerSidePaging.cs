@@ -45,7 +45,7 @@ namespace CaltaFen.Database
             SQL db = new SQL();
 
             string totalCountSql = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by")).ToLower();
-            totalCountSql = totalCountSql.Replace(totalCountSql.Substring(7, totalCountSql.IndexOf(" from ") - 7), "count(*)");
+            totalCountSql = totalCountSql.Substring(0, 7) + "count(*)" + totalCountSql.Substring(totalCountSql.IndexOf(" from "));
             totalCountSql = totalCountSql.Replace("n'", "N'");
             totalRecordCount = db.ExecuteCount(totalCountSql);
 

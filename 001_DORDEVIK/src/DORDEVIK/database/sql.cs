@@ -148,7 +148,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
 			//================
 			//Run
@@ -166,7 +166,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
 			//================
 			//Run
@@ -186,7 +186,7 @@ namespace CaltaFen.Database
             //================
             //Create Object 
             //================
-            SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+            using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
             SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
             //================
             //Run
@@ -240,7 +240,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
 			//================
 			//Run
@@ -266,22 +266,21 @@ namespace CaltaFen.Database
 		public int ExecuteCount(string SqlTxt)
 		{
 			int iRowCount=0;
+			//================
+			//Create Object 
+			//================
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
+			//================
+			//Run
+			//================
+			object RowCount;
+			
+			SqlConn.Open();
+			RowCount = SqlComm.ExecuteScalar();
+			SqlConn.Close();
 			try
 			{
-				//================
-				//Create Object 
-				//================
-				SqlConnection SqlConn = new SqlConnection(DBConnectionString);
-				SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
-				//================
-				//Run
-				//================
-				object RowCount;
-			
-				SqlConn.Open();
-				RowCount = SqlComm.ExecuteScalar();
-				SqlConn.Close();
-			
 				iRowCount = int.Parse(RowCount.ToString());
 			}
 			catch
@@ -301,7 +300,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
 				
 			//add output parameter			
@@ -351,7 +350,7 @@ namespace CaltaFen.Database
             //=============================
             //Create SqlBulkCopy Object 
             //=============================
-            SqlBulkCopy bulkCopy = new SqlBulkCopy(DBConnectionString);
+            using SqlBulkCopy bulkCopy = new SqlBulkCopy(DBConnectionString);
             
             bulkCopy.DestinationTableName = targetTableName;
             //=============================
@@ -370,11 +369,11 @@ namespace CaltaFen.Database
             //================
             NameValueCollection fieldValueNVC = new NameValueCollection();
 
-            SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+            using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
             SqlConn.Open();
             SqlCommand SqlComm = new SqlCommand(sqlTxt, SqlConn);
 
-            SqlDataReader SqlReader = SqlComm.ExecuteReader();
+            using SqlDataReader SqlReader = SqlComm.ExecuteReader();
             int fieldCount = SqlReader.FieldCount;
 
             //================
@@ -410,8 +409,8 @@ namespace CaltaFen.Database
 		/// </summary>
         public DataSet ExecuteServerSidePaging(int StartRow, int EndRow, string sqlTxt)
         {			
-			sqlTxt = sqlTxt.ToLower();
-			int index = sqlTxt.LastIndexOf("order by"); //checks for order by sting
+			int index = sqlTxt.ToLower().LastIndexOf("order by"); //checks for order by sting
+			if (index < 0) { index = sqlTxt.Length; sqlTxt += " order by (select null)"; } //no order: rows as they come
 			string sortString = sqlTxt.Substring(index, sqlTxt.Length - index);
 			sqlTxt = sqlTxt.Remove(index);
 			sqlTxt = sqlTxt.Insert(7, "row_number() over (" + sortString + ") as RowNumber,");  //appends row_number()
@@ -428,7 +427,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(storedProcedureName, SqlConn);
 			SqlComm.CommandType = CommandType.StoredProcedure;
 			
@@ -465,7 +464,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(storedProcedureName, SqlConn);
 			SqlComm.CommandType = CommandType.StoredProcedure;
 			
@@ -537,7 +536,7 @@ namespace CaltaFen.Database
 			//================
 			//Create Object 
 			//================
-			SqlConnection SqlConn = new SqlConnection(DBConnectionString);
+			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
 			SqlCommand SqlComm = new SqlCommand(storedProcedureName, SqlConn);
 			SqlComm.CommandType = CommandType.StoredProcedure;
 
@@ -649,7 +648,7 @@ namespace CaltaFen.Database
 		public DateTime DBRtnDateTime(object DBValue)
 		{
 			DateTime MinDateTime = DateTime.MinValue;
-			if(DBValue != null)
+			if(DBValue != null && DBValue != DBNull.Value)
 			{
 				MinDateTime = Convert.ToDateTime(DBValue);
 			}
@@ -691,7 +690,7 @@ namespace CaltaFen.Database
 		public bool DBRtnBool(object DBValue)
 		{
 			bool tempBool = false;
-			if(DBValue != null)
+			if(DBValue != null && DBValue != DBNull.Value)
 			{
 				tempBool = (bool)DBValue;
 			}
@@ -704,7 +703,7 @@ namespace CaltaFen.Database
 		public int DBRtnInt(object DBValue)
 		{
 			int tempInt = 0 ;
-			if(DBValue != null)
+			if(DBValue != null && DBValue != DBNull.Value)
 			{
                 tempInt = (int)DBValue;
 			}

@@ -119,7 +119,7 @@ namespace Database
         /// <param name="SqlTxt"></param>
         public void ExecuteNonQuery(string SqlTxt)
         {
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
             myConnection.Open();
             myCommand.ExecuteNonQuery();
@@ -134,7 +134,7 @@ namespace Database
         public object ExecuteScalar(string SqlTxt)
         {
             object scalarValue;
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
             myConnection.Open();
             scalarValue = myCommand.ExecuteScalar();
@@ -144,7 +144,7 @@ namespace Database
         public string ExecuteScalarString(string SqlTxt)
         {
             object scalarValue;
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
             myConnection.Open();
             scalarValue = myCommand.ExecuteScalar();
@@ -181,7 +181,7 @@ namespace Database
         public int ExecuteScalarInt(string SqlTxt)
         {
             object scalarValue;
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
             myConnection.Open();
             scalarValue = myCommand.ExecuteScalar();
@@ -199,14 +199,14 @@ namespace Database
         {
             /*ExecuteCount default ignore null value*/
             int RtnInt = 0;
+            object scalarValue;
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
+            myConnection.Open();
+            scalarValue = myCommand.ExecuteScalar();
+            myConnection.Close();
             try
             {
-                object scalarValue;
-                SqlConnection myConnection = new SqlConnection(DBConnectionString);
-                SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
-                myConnection.Open();
-                scalarValue = myCommand.ExecuteScalar();
-                myConnection.Close();
                 RtnInt = Int32.Parse(scalarValue.ToString());
             }
             catch { }
@@ -217,7 +217,7 @@ namespace Database
         {
             SqlTxt = SqlTxt + ";SELECT @ID=@@IDENTITY";
             int LastInsertID;
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
             myCommand.Parameters.Add("@ID", System.Data.SqlDbType.Int);
             myCommand.Parameters["@ID"].Direction = System.Data.ParameterDirection.Output;
@@ -249,7 +249,7 @@ namespace Database
 
         public void ExecuteBulkCopy(DataTable dt, string targetTableName)
         {
-            SqlBulkCopy myBulkCopy = new SqlBulkCopy(DBConnectionString);
+            using SqlBulkCopy myBulkCopy = new SqlBulkCopy(DBConnectionString);
             myBulkCopy.DestinationTableName = targetTableName;
             myBulkCopy.WriteToServer(dt);
         }
@@ -258,10 +258,10 @@ namespace Database
         {
             NameValueCollection rtnNvc = new NameValueCollection();
 
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             myConnection.Open();
             SqlCommand myCommand = new SqlCommand(sqlTxt, myConnection);
-            SqlDataReader drValues = myCommand.ExecuteReader();
+            using SqlDataReader drValues = myCommand.ExecuteReader();
             int fieldCount = drValues.FieldCount;
 
             while (drValues.Read())
@@ -286,8 +286,8 @@ namespace Database
 
         public DataSet ExecuteServerSidePaging(int StartRow, int EndRow, string sqlTxt)
         {
-            sqlTxt = sqlTxt.ToLower();
-            int orderByStartPoint = sqlTxt.LastIndexOf("order by");
+            int orderByStartPoint = sqlTxt.ToLower().LastIndexOf("order by");
+            if (orderByStartPoint < 0) { orderByStartPoint = sqlTxt.Length; sqlTxt += " order by (select null)"; } //no order: rows as they come
             string orderBySubstring = sqlTxt.Substring(orderByStartPoint, sqlTxt.Length - orderByStartPoint);
             sqlTxt = sqlTxt.Remove(orderByStartPoint);
             sqlTxt = sqlTxt.Insert(7, "row_number() over (" + orderBySubstring + ") as RowNumber,");
@@ -306,7 +306,7 @@ namespace Database
         /// <param name="inputStoredProcedureParameters"></param>
         public void ExecuteNonQueryStoredProcedure(string storedProcedureName, Hashtable inputStoredProcedureParameters)
         {
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(storedProcedureName, myConnection);
             myCommand.CommandType = CommandType.StoredProcedure;
 
@@ -337,7 +337,7 @@ namespace Database
         /// <returns>Hashtable contain output parameter and Value</returns>
         public Hashtable ExecuteOutputStoredProcedure(string storedProcedureName, Hashtable inputStoredProcedureParameters, string[] outputStoredProcedureParameters)
         {
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(storedProcedureName, myConnection);
             myCommand.CommandType = CommandType.StoredProcedure;
             Hashtable resultHT;
@@ -389,7 +389,7 @@ namespace Database
 
         public int ExecuteScalarIntStoredProcedure(string storedProcedureName, Hashtable inputStoredProcedureParameters, string outputParameterName)
         {
-            SqlConnection myConnection = new SqlConnection(DBConnectionString);
+            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(storedProcedureName, myConnection);
             myCommand.CommandType = CommandType.StoredProcedure;
 
@@ -486,7 +486,7 @@ namespace Database
         public DateTime DBRtnDateTime(Object DBValue)
         {
             DateTime ReturnValue = DateTime.MinValue;
-            if (DBValue != null)
+            if (DBValue != null && DBValue != DBNull.Value)
             {
                 ReturnValue = Convert.ToDateTime(DBValue);
             }
@@ -520,13 +520,13 @@ namespace Database
         public bool DBRtnBool(Object DBValue)
         {
             bool ReturnValue = false;
-            if (DBValue != null) ReturnValue = (bool)DBValue;
+            if (DBValue != null && DBValue != DBNull.Value) ReturnValue = (bool)DBValue;
             return ReturnValue;
         }
         public int DBRtnInt(Object DBValue)
         {
             int ReturnValue = 0;
-            if (DBValue != null) ReturnValue = (int)DBValue;
+            if (DBValue != null && DBValue != DBNull.Value) ReturnValue = (int)DBValue;
             return ReturnValue;
         }
 

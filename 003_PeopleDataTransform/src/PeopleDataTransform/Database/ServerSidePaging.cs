@@ -38,7 +38,7 @@ namespace Database
 			SQL Database = new SQL();
 
             string strCount = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by")).ToLower();
-            strCount = strCount.Replace(strCount.Substring(7, strCount.IndexOf(" from ") - 7), "count(*)");
+            strCount = strCount.Substring(0, 7) + "count(*)" + strCount.Substring(strCount.IndexOf(" from "));
 
             
             strCount = strCount.Replace("n'", "N'");

@@ -18,7 +18,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
         /// <returns></returns>	
         public static DateTime DBRtnDateTime (object DBValue) {
             DateTime ReturnValue = DateTime.MinValue;
-            if (DBValue != null) {
+            if (DBValue != null && DBValue != DBNull.Value) {
                 ReturnValue = Convert.ToDateTime(DBValue);
             }
             return ReturnValue;
@@ -57,7 +57,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
         /// <returns></returns>	
         public static bool DBRtnBool (object DBValue) {
             bool ReturnValue = false;
-            if (DBValue != null) {
+            if (DBValue != null && DBValue != DBNull.Value) {
                 ReturnValue = (bool) DBValue;
             }
             return  ReturnValue;
@@ -70,7 +70,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
         /// <returns></returns>	
         public static int DBRtnInt (object DBValue) {
            int ReturnValue = 0;
-           if (DBValue != null ) {
+           if (DBValue != null && DBValue != DBNull.Value) {
                   ReturnValue = (int) DBValue; 
            }
            return ReturnValue;

@@ -154,7 +154,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <param name="SqlTxt"></param>
         public void ExecuteNonQuery(string SqlTxt, int Timeout = 0)
         {
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
 
             SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
             objCmd.CommandTimeout = Timeout;
@@ -170,7 +170,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <returns></returns>
         public object ExecuteScalar(string SqlTxt) {
             object returnValue;
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
             SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
             objConn.Open();
             returnValue = objCmd.ExecuteScalar();
@@ -185,7 +185,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <returns></returns>
         public string ExecuteScalarString(string SqlTxt) {
             object returnTempValue;
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
             SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
             objConn.Open();
             returnTempValue = objCmd.ExecuteScalar();
@@ -225,7 +225,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <returns></returns>
         public int ExecuteScalarInt(string SqlTxt) {
             object returnTempValue;
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
             SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
             objConn.Open();
             returnTempValue = objCmd.ExecuteScalar();
@@ -245,14 +245,14 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         public int ExecuteCount(string SqlTxt)
         {
             int returnValue = 0;
+            object returnTempValue;
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
+            SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
+            objConn.Open();
+            returnTempValue = objCmd.ExecuteScalar();
+            objConn.Close();
             try
             {
-                object returnTempValue;
-                SqlConnection objConn = new SqlConnection(DBConnectionString);
-                SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
-                objConn.Open();
-                returnTempValue = objCmd.ExecuteScalar();
-                objConn.Close();
                 returnValue = int.Parse(returnTempValue.ToString());
             }
             catch { }
@@ -268,7 +268,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         public int ExecuteInsert(string SqlTxt) {
             SqlTxt = SqlTxt + ";SELECT @ID=@@IDENTITY";
             int returnValue;
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
             SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
             objCmd.Parameters.Add("@ID",SqlDbType.Int);
             objCmd.Parameters["@ID"].Direction = System.Data.ParameterDirection.Output;
@@ -303,7 +303,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <param name="targetTableName"></param>
 		public void ExecuteBulkCopy(DataTable dt, string targetTableName)
 		{
-		   SqlBulkCopy bulkCopy = new SqlBulkCopy(DBConnectionString);
+		   using SqlBulkCopy bulkCopy = new SqlBulkCopy(DBConnectionString);
 		   bulkCopy.DestinationTableName = targetTableName;
 		   bulkCopy.WriteToServer(dt);
 
@@ -320,10 +320,10 @@ namespace WELTADOR.AppFramework.Sys.Database  {
 		public NameValueCollection ExecuteDetail(string sqlTxt) {
 			NameValueCollection returnValue = new NameValueCollection();
 
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
             objConn.Open();
             SqlCommand objCmd = new SqlCommand(sqlTxt, objConn);
-            SqlDataReader objReader = objCmd.ExecuteReader();
+            using SqlDataReader objReader = objCmd.ExecuteReader();
             int fieldCount = objReader.FieldCount;
             while (objReader.Read()) {
                 for (int i = 0; i < fieldCount; i++) {
@@ -343,8 +343,8 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         #region DataPaging
 
 		public DataSet ExecuteServerSidePaging(int StartRow, int EndRow, string sqlTxt) {
-            sqlTxt = sqlTxt.ToLower();
-            int ob = sqlTxt.LastIndexOf ("order by");
+            int ob = sqlTxt.ToLower().LastIndexOf ("order by");
+            if (ob < 0) { ob = sqlTxt.Length; sqlTxt += " order by (select null)"; } //no order: rows as they come
             string obClause = sqlTxt.Substring (ob, sqlTxt.Length - ob);		
             sqlTxt = sqlTxt.Remove (ob);
             sqlTxt =  sqlTxt.Insert(7, "row_number() over (" + obClause + ") as RowNumber,");
@@ -362,7 +362,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <param name="storedProcedureName"></param>
         /// <param name="inputStoredProcedureParameters"></param>
         public void ExecuteNonQueryStoredProcedure(string storedProcedureName, Hashtable inputStoredProcedureParameters) {
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
 
             SqlCommand objCmd = new SqlCommand(storedProcedureName, objConn);
             objCmd.CommandType = CommandType.StoredProcedure;
@@ -394,7 +394,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <param name="outputStoredProcedureParameters"></param>
         /// <returns></returns>
 		public Hashtable ExecuteOutputStoredProcedure(string storedProcedureName,  Hashtable inputStoredProcedureParameters, string[] outputStoredProcedureParameters) {
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
 
             SqlCommand objCmd = new SqlCommand(storedProcedureName, objConn);
             objCmd.CommandType = CommandType.StoredProcedure;
@@ -449,7 +449,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <param name="outputParameterName"></param>
         /// <returns></returns>
         public int ExecuteScalarIntStoredProcedure(string storedProcedureName, Hashtable inputStoredProcedureParameters, string outputParameterName) {
-            SqlConnection objConn = new SqlConnection(DBConnectionString);
+            using SqlConnection objConn = new SqlConnection(DBConnectionString);
 
             SqlCommand objCmd = new SqlCommand(storedProcedureName, objConn);
             objCmd.CommandType = CommandType.StoredProcedure;

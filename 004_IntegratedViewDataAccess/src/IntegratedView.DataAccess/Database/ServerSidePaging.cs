@@ -33,7 +33,7 @@ namespace WELTADOR.AppFramework.Sys.Database
             //Get Count
             // need to get from count(*)
             string countSql = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf ("order by")).ToLower();            
-            countSql = countSql.Replace(countSql.Substring(7,countSql.IndexOf(" from ")-7),"count(*)");
+            countSql = countSql.Substring(0, 7) + "count(*)" + countSql.Substring(countSql.IndexOf(" from "));
             countSql = countSql.Replace("n'", "N'");
             totalRecordCount = sql.ExecuteCount(countSql);
             
