@@ -21,10 +21,14 @@ namespace EnterpriseApps.Tests
             add("Mgr", "in", "N'null'", "AND");
             add("Note", "like", "%%", "AND");   // an empty pattern adds nothing
             add("Skip", "=", "", "AND");        // nor does an empty value
+            add("Big", "=", 9L, "AND");
+            add("Small", "=", (short)3, "AND");
+            add("Key", "=", Guid.Empty, "AND");
+            Assert.Equal(output(), output());   // reading it again gives the same clause
             return output();
         }
 
-        private const string Where = "(ID > 10) OR (Name = 'O''Neil') AND (State in (1,2)) AND (Mgr IS NULL)";
+        private const string Where = "(ID > 10) OR (Name = 'O''Neil') AND (State in (1,2)) AND (Mgr IS NULL) AND (Big = 9) AND (Small = 3) AND (Key = '00000000-0000-0000-0000-000000000000')";
 
         [Fact]
         public void DBQueryBuildsWhereClauseInEveryPart()
@@ -64,13 +68,28 @@ namespace EnterpriseApps.Tests
             Assert.Equal("", chk(null));
         }
 
+        // a NULL column read from a DataRow comes as DBNull: the default comes back
+        private static void CheckRtn(Func<object, int> toInt, Func<object, bool> toBool, Func<object, DateTime> toDateTime)
+        {
+            Assert.Equal(0, toInt(DBNull.Value));
+            Assert.False(toBool(DBNull.Value));
+            Assert.Equal(DateTime.MinValue, toDateTime(DBNull.Value));
+            Assert.Equal(7, toInt(7));
+        }
+
         [Fact]
-        public void DBChkInputFormatsEachType()
+        public void DBChkInputFormatsEachTypeAndDBRtnReadsNulls()
         {
             CheckChkInput(new Sql001("CONSTR##Server=x").DBChkInput);
             CheckChkInput(new Sql003("CONSTR##Server=x").DBChkInput);
             CheckChkInput(new Sql004("CONSTR##Server=x").DBChkInput);
             CheckChkInput(DBUtil004.DBChkInput);
+
+            var s1 = new Sql001("CONSTR##Server=x");
+            CheckRtn(s1.DBRtnInt, s1.DBRtnBool, s1.DBRtnDateTime);
+            var s3 = new Sql003("CONSTR##Server=x");
+            CheckRtn(s3.DBRtnInt, s3.DBRtnBool, s3.DBRtnDateTime);
+            CheckRtn(DBUtil004.DBRtnInt, DBUtil004.DBRtnBool, DBUtil004.DBRtnDateTime);
         }
 
         private static NameValueCollection Values()

@@ -72,6 +72,7 @@ namespace CaltaFen.Database
 		{
 			get
 			{
+				outputstring = string.Empty;
 				if(dt.Rows.Count>0)
 				{
 					foreach(DataRow item in dt.Rows)
@@ -127,9 +128,12 @@ namespace CaltaFen.Database
 					case "System.Double" :
 						tempStr = InputValue.ToString();
 						break;
+					case "System.Int16" :
+					case "System.Int64" :
 					case "System.Int32" :
 						tempStr = InputValue.ToString();
 						break;
+					case "System.Guid" :
 					case "System.String" : 
 						if((InputValue.ToString()!="") && (InputValue.ToString()!=null))
 						{

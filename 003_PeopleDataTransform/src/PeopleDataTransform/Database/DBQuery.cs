@@ -106,6 +106,7 @@ namespace Database
 		{
 			get
 			{
+				outputstring = string.Empty;
 				//Loop through datatable
 				if (dt.Rows.Count > 0)
 				{
@@ -165,9 +166,12 @@ namespace Database
                     case "System.Float":
                     case "System.Decimal":
                     case "System.Double":
+                    case "System.Int16":
+                    case "System.Int64":
                     case "System.Int32":
                         ReturnValue = InputValue.ToString();
                         break;
+                    case "System.Guid":
                     case "System.String":
                         if (InputValue.ToString() != null && InputValue.ToString() != "") ReturnValue = "'" + InputValue.ToString().Replace("'", "''") + "'";
                         break;

@@ -70,6 +70,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
         public string OutputString
         {
             get  {
+                outputstring = string.Empty;
                 if (dt.Rows.Count>0) {
                     foreach (DataRow drows in dt.Rows) {
                         outputstring = outputstring + " " + drows["UnionOperator"].ToString() + " (" + drows["FieldName"].ToString() + " " + drows["Operator"] + " " +drows["FieldValue"].ToString() + ")";
@@ -115,9 +116,12 @@ namespace WELTADOR.AppFramework.Sys.Database {
                     case "System.Float":
                     case "System.Decimal":
                     case "System.Double":
+                    case "System.Int16":
+                    case "System.Int64":
                     case "System.Int32":
                         returnValue = InputValue.ToString();
                         break;
+                    case "System.Guid":
                     case "System.String":
                         if (InputValue.ToString() != null && InputValue.ToString() != "")
                         {
