@@ -8,15 +8,16 @@ namespace EnterpriseApps.Tests
     public class ImporterTests
     {
         [Fact]
-        public void ExportToCSVQuotesCellsHoldingCommas()
+        public void ExportToCSVQuotesCellsHoldingCommasQuotesAndLineBreaks()
         {
             var dt = new DataTable();
             dt.Columns.Add("Id");
             dt.Columns.Add("Last, First");
             dt.Rows.Add(" 1 ", "Lee, Ann");
             dt.Rows.Add(2, null);
+            dt.Rows.Add(3, "say \"hi\"\nbye");
             string dir = ProgramRunner.NewFolder();
-            string[] expected = { "Id,\"Last, First\"", "1,\"Lee, Ann\"", "2," };
+            string[] expected = { "Id,\"Last, First\"", "1,\"Lee, Ann\"", "2,", "3,\"say \"\"hi\"\"", "bye\"" };
 
             CaltaFen.Database.DataImporter.ExportToCSV(dt, Path.Combine(dir, "a.csv"));
             Assert.Equal(expected, File.ReadAllLines(Path.Combine(dir, "a.csv")));

@@ -64,8 +64,8 @@ namespace CaltaFen.Database
             for (int i = 0; i < iColCount; i++)
             {
                 string txt = dt.Columns[i].ToString();
-                if (txt.Contains(","))
-                    txt = "\"" + txt + "\"";
+                if (txt.Contains(",") || txt.Contains("\"") || txt.Contains("\n") || txt.Contains("\r"))
+                    txt = "\"" + txt.Replace("\"", "\"\"") + "\"";
                 sw.Write(txt);
                 if (i < iColCount - 1)
                 {
@@ -80,8 +80,8 @@ namespace CaltaFen.Database
                 for (int i = 0; i < iColCount; i++)
                 {
                     string txt = Utility.ToStr(dr[i]);
-                    if (txt.Contains(","))
-                        txt = "\"" + txt + "\"";
+                    if (txt.Contains(",") || txt.Contains("\"") || txt.Contains("\n") || txt.Contains("\r"))
+                        txt = "\"" + txt.Replace("\"", "\"\"") + "\"";
                     sw.Write(txt);
                     if (i < iColCount - 1)
                     {

@@ -100,7 +100,7 @@ namespace Database
             for (int i = 0; i < columncount; i++)
             {
                 string val = dt.Columns[i].ToString();
-                if (val.Contains(",")) val = "\"" + val + "\"";
+                if (val.Contains(",") || val.Contains("\"") || val.Contains("\n") || val.Contains("\r")) val = "\"" + val.Replace("\"", "\"\"") + "\"";
                 sw.Write(val);
                 if (i < columncount - 1)
                     sw.Write(",");
@@ -111,7 +111,7 @@ namespace Database
                 for (int i = 0; i < columncount; i++)
                 {
                     string val = Utility.ToStr(dr[i]);
-                    if (val.Contains(",")) val = "\"" + val + "\"";
+                    if (val.Contains(",") || val.Contains("\"") || val.Contains("\n") || val.Contains("\r")) val = "\"" + val.Replace("\"", "\"\"") + "\"";
                     sw.Write(val);
                     if (i < columncount - 1)
                         sw.Write(",");

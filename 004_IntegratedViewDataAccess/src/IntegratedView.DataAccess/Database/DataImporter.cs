@@ -82,7 +82,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
             for (int i = 0; i < iColCount; i++)
             {
                 string header = dt.Columns[i].ToString();
-                if (header.Contains(",")) header = "\"" + header + "\"";
+                if (header.Contains(",") || header.Contains("\"") || header.Contains("\n") || header.Contains("\r")) header = "\"" + header.Replace("\"", "\"\"") + "\"";
                 sw.Write(header);
                 if (i < iColCount - 1)
                     sw.Write(",");
@@ -96,7 +96,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
                 {
                     string cell = Utility.ToStr(dr[i]);
 
-                    if (cell.Contains(",")) cell = "\"" + cell + "\"";
+                    if (cell.Contains(",") || cell.Contains("\"") || cell.Contains("\n") || cell.Contains("\r")) cell = "\"" + cell.Replace("\"", "\"\"") + "\"";
 
                     sw.Write(cell);                   
                     if (i < iColCount - 1)
