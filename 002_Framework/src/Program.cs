@@ -80,7 +80,7 @@ namespace DataFileUpload
                 Console.WriteLine(">> Server Response: " + Encoding.UTF8.GetString(ret));
 
                 DateTime EndTime = DateTime.Now;
-                Console.WriteLine(">> Upload time (sec): " + Utility.DateDiff("s", EndTime, StartTime));
+                Console.WriteLine(">> Upload time (sec): " + Utility.DateDiff("s", StartTime, EndTime));
 
             }
             catch (Exception e)

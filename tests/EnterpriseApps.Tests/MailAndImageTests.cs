@@ -71,6 +71,18 @@ namespace EnterpriseApps.Tests
             CheckMessage(s3);
         }
 
+        [Fact]
+        public void EmailNotificationWithoutSenderUsesPlaceholderAddress()
+        {
+            File.WriteAllText(Path.Combine(EnterFolder(), "email.config"), "<EmailSettings><MailServer smtpServer=\"127.0.0.1\" toName=\"a@example.test\" /></EmailSettings>");
+            string s1 = "n001-" + Guid.NewGuid(), s2 = "n002-" + Guid.NewGuid(), s3 = "n003-" + Guid.NewGuid();
+            new Util001.EmailNotification { Subject = s1 }.Send();
+            new Util002.EmailNotification { Subject = s2 }.Send();
+            new global::Utility.EmailNotification { Subject = s3 }.Send();
+            foreach (string subject in new[] { s1, s2, s3 })
+                Assert.Contains("X-MailFrom: noreply@localhost", Received(subject));
+        }
+
         private static string Jpeg(string dir, string name)
         {
             string file = Path.Combine(dir, name);

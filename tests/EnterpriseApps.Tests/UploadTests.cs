@@ -22,6 +22,7 @@ namespace EnterpriseApps.Tests
             string output = ProgramRunner.Run("DataFileUpload.exe", Folder("demo-key"), true);
             Assert.Contains(">> Server Response: Received staff.csv: 14 bytes, 2 lines, CleanupAction=Purge", output);
             Assert.Contains(">> Upload time (sec):", output);
+            Assert.DoesNotContain("(sec): -", output);
         }
 
         [Fact]

@@ -14,7 +14,8 @@ namespace EnterpriseApps.Tests
             Func<string, DateTime, DateTime, double> dateDiff, Func<int, string> duration,
             Func<string, string, bool> isInCsv, Func<string, string, string> deleteFromCsv,
             Func<string, string> cleanEmails, Func<object, string, bool, string> xmlTag,
-            Func<string, string[]> lineParser, Func<object, string, string, string, bool, string> plural)
+            Func<string, string[]> lineParser, Func<object, string, string, string, bool, string> plural,
+            Func<string, string, string> multiValue)
         {
             Assert.Equal(42, toInt(" 42"));
             Assert.Equal(0, toInt("4x"));
@@ -25,18 +26,19 @@ namespace EnterpriseApps.Tests
             Assert.Equal("Yes", yesNo(1, true));
             Assert.Equal("No", yesNo(null, true));
 
-            DateTime end = new DateTime(2024, 1, 1), start = end.AddHours(36);
+            DateTime start = new DateTime(2024, 1, 1), end = start.AddHours(36);
             Assert.Equal(36, dateDiff("h", start, end));
             Assert.Equal(1.5, dateDiff("d", start, end));
             Assert.Equal(-129600, dateDiff("s", end, start));
+            Assert.Equal(4, dateDiff("q", start, start.AddDays(365)));
 
             Assert.Equal("< 1 min", duration(0));
             Assert.Equal("2 days 1 hr 5 mins", duration(2 * 1440 + 65));
 
             Assert.True(isInCsv("12", ",3,12,"));
             Assert.False(isInCsv("1", "3,12"));
-            Assert.Equal(",3,", deleteFromCsv("12", "3,12"));
-            Assert.Equal("", deleteFromCsv("9", "3,12"));
+            Assert.Equal("3", deleteFromCsv("12", "3,12"));
+            Assert.Equal("3,12", deleteFromCsv("9", "3,12"));
 
             Assert.Equal("a@x.test;b@x.test", cleanEmails("a@x.test, b@x.test;;a@x.test b@x.test"));
 
@@ -50,6 +52,9 @@ namespace EnterpriseApps.Tests
             Assert.Equal("1 item", plural(1, "item", "items", "", false));
             Assert.Equal("2.50 items", plural(2.5, "item", "items", "0.00", false));
             Assert.Equal("items", plural(3, "item", "items", "", true));
+
+            Assert.Equal("Ann", multiValue("Name: Ann|City: Paris", "Name"));
+            Assert.Equal("Paris", multiValue("Name: Ann|City: Paris", "City"));
         }
 
         [Fact]
@@ -57,7 +62,7 @@ namespace EnterpriseApps.Tests
         {
             CheckHelpers(Util001.ToInt, Util001.ToBool, Util001.ToBool, Util001.DateDiff, Util001.ToDurationStr,
                 Util001.IsInCSVString, Util001.DeleteFromCSVString, Util001.CleanEmailList, Util001.xmlTagValue,
-                Util001.LineParser, Util001.GetSingularPlural);
+                Util001.LineParser, Util001.GetSingularPlural, Util001.GetMultiValueStr);
         }
 
         [Fact]
@@ -65,7 +70,7 @@ namespace EnterpriseApps.Tests
         {
             CheckHelpers(Util002.ToInt, Util002.ToBool, Util002.ToBool, Util002.DateDiff, Util002.ToDurationStr,
                 Util002.IsInCSVString, Util002.DeleteFromCSVString, Util002.CleanEmailList, Util002.xmlTagValue,
-                Util002.LineParser, Util002.GetSingularPlural);
+                Util002.LineParser, Util002.GetSingularPlural, Util002.GetMultiValueStr);
         }
 
         [Fact]
@@ -74,7 +79,7 @@ namespace EnterpriseApps.Tests
             CheckHelpers(global::Utility.ToInt, global::Utility.ToBool, global::Utility.ToBool, global::Utility.DateDiff,
                 global::Utility.ToDurationStr, global::Utility.IsInCSVString, global::Utility.DeleteFromCSVString,
                 global::Utility.CleanEmailList, global::Utility.xmlTagValue, global::Utility.LineParser,
-                global::Utility.GetSingularPlural);
+                global::Utility.GetSingularPlural, global::Utility.GetMultiValueStr);
         }
 
         [Fact]
@@ -86,6 +91,7 @@ namespace EnterpriseApps.Tests
             Assert.Equal(sha256, Util001.GetImageByteArray(file).CheckSum);
             Assert.Equal(sha256, Util002.GetImageByteArray(file).CheckSum);
             Assert.Equal(3, global::Utility.GetImageByteArray(file).Length);
+            File.WriteAllText(file, "abcd");   // each call has let go of the file
             Assert.Null(Util001.GetImageByteArray(file + ".none"));
             Assert.Null(global::Utility.GetImageByteArray(file + ".none"));
         }

@@ -307,7 +307,7 @@ namespace CaltaFen
             {
 
 
-                System.TimeSpan diffResult = new System.TimeSpan(startDate.Ticks - endDate.Ticks);
+                System.TimeSpan diffResult = new System.TimeSpan(endDate.Ticks - startDate.Ticks);
                 switch (howtocompare.ToLower())
                 {
                     case "h":
@@ -329,7 +329,7 @@ namespace CaltaFen
                         diff = Convert.ToDouble(diffResult.TotalDays / 365);
                         break;
                     case "q":
-                        diff = Convert.ToDouble(diffResult.TotalDays / 365 / 4);
+                        diff = Convert.ToDouble(diffResult.TotalDays / 365 * 4);
                         break;
                     default:
                         diff = Convert.ToDouble(diffResult.TotalDays);
@@ -464,7 +464,8 @@ namespace CaltaFen
             int i = MultiValueString.IndexOf(Heading);
             if (i >= 0)
             {
-                output = MultiValueString.Substring(i, MultiValueString.IndexOf(myDelimitor, i) - i);
+                int j = MultiValueString.IndexOf(myDelimitor, i);
+                output = MultiValueString.Substring(i, (j >= 0 ? j : MultiValueString.Length) - i);
                 output = output.Substring(output.IndexOf(Heading) + Heading.Length, output.Length - Heading.Length);
 
             }
@@ -671,7 +672,7 @@ namespace CaltaFen
         public static int RandomNumber(int min, int max)
         {
 
-            Random randNum = new Random();
+            Random randNum = new Random(Guid.NewGuid().GetHashCode());
             return randNum.Next(min, max);
 
         }
@@ -679,7 +680,7 @@ namespace CaltaFen
         public static string RandomString(int size, bool lowerCase)
         {
             StringBuilder builder = new StringBuilder();
-            Random random = new Random();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
             char ch;
             for (int i = 0; i < size; i++)
             {
@@ -700,7 +701,7 @@ namespace CaltaFen
         /// <param name="findString">the input string</param>
         public static string DeleteFromCSVString(string findItem, string findString)
         {
-            string output = string.Empty;
+            string output = findString;
             if ((findString != "") && (findItem != ""))
             {
                 findString = findString.Trim(new char[] { ',' });
@@ -716,7 +717,7 @@ namespace CaltaFen
                     output = findString.Remove(i, findItem.Length - 1);
                 }
             }
-            return output;
+            return output.Trim(new char[] { ',' });
         }
         #endregion
 
@@ -846,13 +847,13 @@ namespace CaltaFen
 
         public static int GetRandomNumber(int low, int high)
         {
-            Random rand = new Random();
+            Random rand = new Random(Guid.NewGuid().GetHashCode());
             return rand.Next(low, high);
         }
 
         public static double GetRandomNumber()
         {
-            Random rand = new Random();
+            Random rand = new Random(Guid.NewGuid().GetHashCode());
             return rand.NextDouble();
         }
 
@@ -1061,7 +1062,7 @@ namespace CaltaFen
             {
                 if (string.IsNullOrEmpty(fromName))
                 {
-                    fromName = "Not specified";
+                    fromName = "Not specified <noreply@localhost>";
                 }
 
                 //Clean up email list...

@@ -266,7 +266,7 @@ namespace CaltaFen.Framework
             double diff = 0;
             try
             {
-                TimeSpan TS = new TimeSpan(startDate.Ticks - endDate.Ticks);
+                TimeSpan TS = new TimeSpan(endDate.Ticks - startDate.Ticks);
                 switch (howtocompare.ToLower())
                 {
                     case "h":
@@ -407,7 +407,8 @@ namespace CaltaFen.Framework
             int subStringStart = MultiValueString.IndexOf(Heading);
             if (subStringStart >= 0)
             {
-                ret = MultiValueString.Substring(subStringStart, MultiValueString.IndexOf(delimiter, subStringStart) - subStringStart);
+                int subStringEnd = MultiValueString.IndexOf(delimiter, subStringStart);
+                ret = MultiValueString.Substring(subStringStart, (subStringEnd >= 0 ? subStringEnd : MultiValueString.Length) - subStringStart);
                 ret = ret.Substring(ret.IndexOf(Heading) + Heading.Length, ret.Length - Heading.Length);
             }
 
@@ -608,7 +609,7 @@ namespace CaltaFen.Framework
 
         public static int RandomNumber(int min, int max)
         {
-            Random random = new Random();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
             return random.Next(min, max);
         }
 
@@ -622,7 +623,7 @@ namespace CaltaFen.Framework
         public static string RandomString(int size, bool lowerCase)
         {
             StringBuilder builder = new StringBuilder();
-            Random random = new Random();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
             char ch;
             for (int i = 0; i < size; i++)
             {
@@ -650,16 +651,16 @@ namespace CaltaFen.Framework
                 int IsInList = findString.IndexOf(findItem);
                 if (IsInList >= 0)
                 {
-                    val = findString.Remove(IsInList, findItem.Length - 1);
+                    val = findString.Remove(IsInList, findItem.Length - 1).Trim(',');
                 }
                 else
                 {
-                    val = string.Empty;
+                    val = findString.Trim(',');
                 }
             }
             else
             {
-                val = string.Empty;
+                val = findString;
             }
 
             return val;
@@ -788,7 +789,7 @@ namespace CaltaFen.Framework
         }
         public static int GetRandomNumber(int low, int high)
         {
-            Random random = new Random();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
 
             return random.Next(low, high);
 
@@ -796,7 +797,7 @@ namespace CaltaFen.Framework
 
         public static double GetRandomNumber()
         {
-            Random random = new Random();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
 
             return random.NextDouble();
         }
@@ -1026,7 +1027,7 @@ namespace CaltaFen.Framework
             {
                 if (string.IsNullOrEmpty(fromName))
                 {
-                    fromName = "Not specified";
+                    fromName = "Not specified <noreply@localhost>";
                 }
 
                 to = CleanEmailList(to);

@@ -143,7 +143,7 @@ public static class Utility
     {
         if (File.Exists(ImageFilePath))
         {
-            var filePath = new FileStream(ImageFilePath, FileMode.Open, FileAccess.Read);
+            using var filePath = new FileStream(ImageFilePath, FileMode.Open, FileAccess.Read);
             var imageData = new Byte[filePath.Length];
             filePath.Read(imageData, 0, Convert.ToInt32(filePath.Length));
             return imageData;
@@ -287,7 +287,7 @@ public static class Utility
 		double diff = 0;
 		try
 		{
-			TimeSpan elapsed = new TimeSpan(startDate.Ticks - endDate.Ticks);
+			TimeSpan elapsed = new TimeSpan(endDate.Ticks - startDate.Ticks);
 
 			switch (howtocompare.ToLower())
 			{
@@ -310,7 +310,7 @@ public static class Utility
 					diff = Convert.ToDouble(elapsed.TotalDays / 365.0);
 					break;
 				case "q":
-					diff = Convert.ToDouble(elapsed.TotalDays / 365.0 / 4.0);
+					diff = Convert.ToDouble(elapsed.TotalDays / 365.0 * 4.0);
 					break;
 				default:
 					diff = Convert.ToDouble(elapsed.TotalDays);
@@ -435,7 +435,8 @@ public static class Utility
 		int index = MultiValueString.IndexOf(Heading);
 		if (index >= 0)
 		{
-			inputStr = MultiValueString.Substring(index, (MultiValueString.IndexOf(delimitor, index)) - index);
+			int endIndex = MultiValueString.IndexOf(delimitor, index);
+			inputStr = MultiValueString.Substring(index, (endIndex >= 0 ? endIndex : MultiValueString.Length) - index);
 			inputStr = inputStr.Substring(inputStr.IndexOf(Heading) + Heading.Length,
 				inputStr.Length - Heading.Length);
 		}
@@ -656,7 +657,7 @@ public static class Utility
 
     public static int RandomNumber(int min, int max)
     {
-        Random random = new Random();
+        Random random = new Random(Guid.NewGuid().GetHashCode());
         return random.Next(min, max);
     }
 
@@ -665,7 +666,7 @@ public static class Utility
 	{
 
 		StringBuilder stringBuilder = new StringBuilder();
-		Random random = new Random();
+		Random random = new Random(Guid.NewGuid().GetHashCode());
 		char singleChar;
 		for (int i = 0; i < size; i++)
 		{
@@ -693,7 +694,7 @@ public static class Utility
 	/// <returns></returns>
 	public static string DeleteFromCSVString(string findItem, string findString)
 	{
-		string val = string.Empty;
+		string val = findString;
 
 		if ((findString != "") & (findItem != ""))
 		{
@@ -721,7 +722,7 @@ public static class Utility
 		}
 
 
-		return val;
+		return val.Trim(new char[] { ',' });
 	}
 
 
@@ -852,14 +853,14 @@ public static class Utility
 
 	public static int GetRandomNumber(int low, int high)
 	{
-		Random generator = new Random();
+		Random generator = new Random(Guid.NewGuid().GetHashCode());
 
 		return generator.Next(low, high);
 	}
 
 	public static double GetRandomNumber()
 	{
-		Random generator = new Random();
+		Random generator = new Random(Guid.NewGuid().GetHashCode());
 		return generator.NextDouble();
 	}
 
@@ -1165,7 +1166,7 @@ public static class Utility
 		{
 			if (string.IsNullOrEmpty(fromName))
 			{
-				fromName = "Not specified";
+				fromName = "Not specified <noreply@localhost>";
 			}
 
 			to = CleanEmailList(to);
