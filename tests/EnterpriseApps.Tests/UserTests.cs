@@ -37,6 +37,7 @@ namespace EnterpriseApps.Tests
                 Assert.Equal(mobile, User.FindByIdentity(ctx, "ann").MobilePhone);
 
                 Assert.Null(User.FindByIdentity(ctx, "nobody"));
+                Assert.Equal("1", User.FindByIdentity(ctx, "Administrator").AdminCount);   // an integer attribute
             }
         }
 

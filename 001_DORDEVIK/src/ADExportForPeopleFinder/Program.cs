@@ -105,6 +105,7 @@ namespace AD2PeopleFinderImport
                 searcher.PropertiesToLoad.Add("displayName");
                 searcher.PropertiesToLoad.Add("SAMAccountName");
                 if (getManager) searcher.PropertiesToLoad.Add("manager");
+                if (getManager) searcher.PropertiesToLoad.Add("employeeID"); //the manager's MgrEmpID
                 if (getPhoto) searcher.PropertiesToLoad.Add("thumbnailPhoto");
 
                 foreach (string sKey in additionalADFields.Keys)

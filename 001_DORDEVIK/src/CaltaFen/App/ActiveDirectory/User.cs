@@ -226,7 +226,7 @@ namespace CaltaFen.App.ActiveDirectory
                 if (this.ExtensionGet("adminCount").Length != 1)
                     return null;
 
-                return (string)this.ExtensionGet("adminCount")[0];
+                return Convert.ToString(this.ExtensionGet("adminCount")[0]);
             }
             set
             {
