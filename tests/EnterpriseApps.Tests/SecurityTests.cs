@@ -23,6 +23,8 @@ namespace EnterpriseApps.Tests
             string dir = ProgramRunner.NewFolder();
             string plain = Path.Combine(dir, "plain.txt"), enc = Path.Combine(dir, "enc.bin"), back = Path.Combine(dir, "back.txt");
             File.WriteAllText(plain, new string('z', 10000));
+            File.WriteAllText(enc, new string('y', 30000));   // longer outputs from an earlier run are replaced
+            File.WriteAllText(back, new string('y', 30000));
             EncDec.Encrypt(plain, enc, "file-key");
             Assert.NotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(enc));
             EncDec.Decrypt(enc, back, "file-key");

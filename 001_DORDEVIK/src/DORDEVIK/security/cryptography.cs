@@ -48,7 +48,7 @@ namespace CaltaFen.Security.Cryptography
 		public static void Encrypt(string fileIn, string fileOut, string Password)
 		{ 
 			FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-			FileStream fsOut = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write);
+			FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
 			PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, Salt);
 			Rijndael alg = Rijndael.Create();
 			alg.Key = pdb.GetBytes(32);
@@ -105,7 +105,7 @@ namespace CaltaFen.Security.Cryptography
 		public static void Decrypt(string fileIn, string fileOut, string Password)
 		{ 
 			FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-			FileStream fsOut = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write);
+			FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
 			PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, Salt);
 			Rijndael alg = Rijndael.Create();
 			alg.Key = pdb.GetBytes(32);
