@@ -265,27 +265,7 @@ namespace CaltaFen.Database
 		/// </summary>
 		public int ExecuteCount(string SqlTxt)
 		{
-			int iRowCount=0;
-			//================
-			//Create Object 
-			//================
-			using SqlConnection SqlConn = new SqlConnection(DBConnectionString);
-			SqlCommand SqlComm = new SqlCommand(SqlTxt, SqlConn);
-			//================
-			//Run
-			//================
-			object RowCount;
-			
-			SqlConn.Open();
-			RowCount = SqlComm.ExecuteScalar();
-			SqlConn.Close();
-			try
-			{
-				iRowCount = int.Parse(RowCount.ToString());
-			}
-			catch
-			{}
-			return iRowCount;
+			return ExecuteScalarInt(SqlTxt);
 		}
 		
 		/// <summary>

@@ -198,20 +198,7 @@ namespace Database
         public int ExecuteCount(string SqlTxt)
         {
             /*ExecuteCount default ignore null value*/
-            int RtnInt = 0;
-            object scalarValue;
-            using SqlConnection myConnection = new SqlConnection(DBConnectionString);
-            SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
-            myConnection.Open();
-            scalarValue = myCommand.ExecuteScalar();
-            myConnection.Close();
-            try
-            {
-                RtnInt = Int32.Parse(scalarValue.ToString());
-            }
-            catch { }
-
-            return RtnInt;
+            return ExecuteScalarInt(SqlTxt);
         }
         public int ExecuteInsert(string SqlTxt)
         {

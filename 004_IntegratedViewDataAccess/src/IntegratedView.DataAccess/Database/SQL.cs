@@ -244,19 +244,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <returns></returns>
         public int ExecuteCount(string SqlTxt)
         {
-            int returnValue = 0;
-            object returnTempValue;
-            using SqlConnection objConn = new SqlConnection(DBConnectionString);
-            SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);
-            objConn.Open();
-            returnTempValue = objCmd.ExecuteScalar();
-            objConn.Close();
-            try
-            {
-                returnValue = int.Parse(returnTempValue.ToString());
-            }
-            catch { }
-            return returnValue;
+            return ExecuteScalarInt(SqlTxt);
         }
 
         /// <summary>
