@@ -22,7 +22,7 @@ namespace DataFileUpload
 
                 string ExeDir = Directory.GetCurrentDirectory();
 
-                string ConfigSettingFile = "UploadSetting.xml"; ;
+                string ConfigSettingFile = "UploadSetting.xml";
                 if (args.Length > 0)
                     ConfigSettingFile = args[0];
 

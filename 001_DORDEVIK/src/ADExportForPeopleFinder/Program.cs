@@ -32,10 +32,10 @@ namespace AD2PeopleFinderImport
             bool getManager = Utility.ToBool(Utility.xmlTagValue(xmlSettings, "getManager"));
 
 
-            string photoPath = Path.Combine(Directory.GetCurrentDirectory(), "Photos");
+            string photoPath = Path.Combine(mainPath, "Photos");
             if (!Directory.Exists(photoPath)) Directory.CreateDirectory(photoPath);
 
-            string magickexe = Path.Combine(new[] {mainPath, "magick.exe" });
+            string magickexe = Path.Combine(mainPath, "magick.exe");
             bool magick_exists = File.Exists(magickexe);
             if (getPhoto) Console.WriteLine(magickexe + " exists? " + magick_exists.ToString());
             string line = "";
@@ -54,22 +54,22 @@ namespace AD2PeopleFinderImport
                 reader.Close();
             }
 
-            DataTable dt01 = new DataTable();
-            dt01.Columns.Add(new DataColumn("Email", typeof(string)));
-            dt01.Columns.Add(new DataColumn("LastName", typeof(string)));
-            dt01.Columns.Add(new DataColumn("FirstName", typeof(string)));
-            dt01.Columns.Add(new DataColumn("DisplayName", typeof(string)));
+            DataTable peopleTable = new DataTable();
+            peopleTable.Columns.Add(new DataColumn("Email", typeof(string)));
+            peopleTable.Columns.Add(new DataColumn("LastName", typeof(string)));
+            peopleTable.Columns.Add(new DataColumn("FirstName", typeof(string)));
+            peopleTable.Columns.Add(new DataColumn("DisplayName", typeof(string)));
 
             if (getManager)
             {
-                dt01.Columns.Add(new DataColumn("MgrName", typeof(string)));
-                dt01.Columns.Add(new DataColumn("MgrEmpID", typeof(string)));
-                dt01.Columns.Add(new DataColumn("MgrEmail", typeof(string)));
+                peopleTable.Columns.Add(new DataColumn("MgrName", typeof(string)));
+                peopleTable.Columns.Add(new DataColumn("MgrEmpID", typeof(string)));
+                peopleTable.Columns.Add(new DataColumn("MgrEmail", typeof(string)));
             }
 
             foreach (string sKey in additionalADFields.Keys)
             {
-                dt01.Columns.Add(new DataColumn(sKey, typeof(string)));
+                peopleTable.Columns.Add(new DataColumn(sKey, typeof(string)));
             }
 
 
@@ -129,28 +129,28 @@ namespace AD2PeopleFinderImport
                         {
 
                             string userMail = GetProperty(searchResult, "mail");
-                            DataRow dr01 = dt01.NewRow();
-                            dr01[0] = userMail;
-                            dr01[1] = GetProperty(searchResult, "sn");
-                            dr01[2] = GetProperty(searchResult, "givenName");
-                            dr01[3] = GetProperty(searchResult, "displayName");
+                            DataRow personRow = peopleTable.NewRow();
+                            personRow[0] = userMail;
+                            personRow[1] = GetProperty(searchResult, "sn");
+                            personRow[2] = GetProperty(searchResult, "givenName");
+                            personRow[3] = GetProperty(searchResult, "displayName");
                             foreach (string sKey in additionalADFields.Keys)
                             {
-                                dr01[sKey] = GetProperty(searchResult, additionalADFields[sKey]);
+                                personRow[sKey] = GetProperty(searchResult, additionalADFields[sKey]);
                             }
                             if (getManager)
                             {
                                 try
                                 {
-                                    string managerdName = GetProperty(searchResult, "manager");
-                                    string sName = "(&(objectClass=user)(objectClass=person)(distinguishedName=" + EscapeLdapFilterValue(managerdName) + "))";
-                                    searcher.Filter = sName;
+                                    string managerDN = GetProperty(searchResult, "manager");
+                                    string managerFilter = "(&(objectClass=user)(objectClass=person)(distinguishedName=" + EscapeLdapFilterValue(managerDN) + "))";
+                                    searcher.Filter = managerFilter;
                                     SearchResult mgrResult = searcher.FindOne();
                                     if (mgrResult != null)
                                     {
-                                        dr01["MgrName"] = GetProperty(mgrResult, "displayName");
-                                        dr01["MgrEmpID"] = GetProperty(mgrResult, "employeeID");
-                                        dr01["MgrEmail"] = GetProperty(mgrResult, "mail");
+                                        personRow["MgrName"] = GetProperty(mgrResult, "displayName");
+                                        personRow["MgrEmpID"] = GetProperty(mgrResult, "employeeID");
+                                        personRow["MgrEmail"] = GetProperty(mgrResult, "mail");
                                     }
                                 }
                                 catch
@@ -158,7 +158,7 @@ namespace AD2PeopleFinderImport
 
                                 }
                             }
-                            dt01.Rows.Add(dr01);
+                            peopleTable.Rows.Add(personRow);
 
                             if (getPhoto && PhotoSize>0)
                             {
@@ -201,7 +201,7 @@ namespace AD2PeopleFinderImport
                                 }
                             }
 
-                            Console.WriteLine(String.Format(">>: Processing {0} >> Name: {1}", ii, dr01["DisplayName"]));
+                            Console.WriteLine(String.Format(">>: Processing {0} >> Name: {1}", ii, personRow["DisplayName"]));
                         }
                         catch (Exception ex)
                         {
@@ -215,11 +215,11 @@ namespace AD2PeopleFinderImport
             }
 
             // Now output all items
-            if (dt01.Rows.Count > 0)
+            if (peopleTable.Rows.Count > 0)
             {
                 Console.Write("***** Writing to file... ");
                 string filePath = Path.Combine(mainPath, "PeopleExport.csv");
-                DataImporter.ExportToCSV(dt01, filePath);
+                DataImporter.ExportToCSV(peopleTable, filePath);
                 Console.WriteLine("Done");
             }
 

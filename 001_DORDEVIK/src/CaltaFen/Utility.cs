@@ -323,7 +323,7 @@ namespace CaltaFen
                         diff = Convert.ToDouble(diffResult.Ticks);
                         break;
                     case "mm":
-                        diff = Convert.ToDouble(diffResult.TotalMilliseconds); ;
+                        diff = Convert.ToDouble(diffResult.TotalMilliseconds);
                         break;
                     case "yyyy":
                         diff = Convert.ToDouble(diffResult.TotalDays / 365);
@@ -902,7 +902,7 @@ namespace CaltaFen
         public static string SetMaxLength(object inputStr, int MaxLength)
         {
             string output = Utility.ToStr(inputStr).Trim();
-            if (output.Length > @MaxLength) output = output.Substring(0, @MaxLength);
+            if (output.Length > MaxLength) output = output.Substring(0, MaxLength);
             return output;
         }
         #endregion

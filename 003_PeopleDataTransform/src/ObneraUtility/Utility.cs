@@ -143,9 +143,9 @@ public static class Utility
     {
         if (File.Exists(ImageFilePath))
         {
-            using var filePath = new FileStream(ImageFilePath, FileMode.Open, FileAccess.Read);
-            var imageData = new Byte[filePath.Length];
-            filePath.Read(imageData, 0, Convert.ToInt32(filePath.Length));
+            using var fileStream = new FileStream(ImageFilePath, FileMode.Open, FileAccess.Read);
+            var imageData = new Byte[fileStream.Length];
+            fileStream.Read(imageData, 0, Convert.ToInt32(fileStream.Length));
             return imageData;
         }
         else
@@ -337,7 +337,7 @@ public static class Utility
 		{
 			if (inputMinutes > 1440)
 			{
-				int days = (int)(inputMinutes / 1440);
+				int days = inputMinutes / 1440;
 				if (days != 0)
 				{
 					if (days > 1)
@@ -356,7 +356,7 @@ public static class Utility
 
 			if (inputMinutes > 60)
 			{
-				int hours = (int)(inputMinutes / 60);
+				int hours = inputMinutes / 60;
 				if (hours != 0)
 				{
 					if (hours > 1)
@@ -822,19 +822,19 @@ public static class Utility
 
 	public static int GetRandomNumber(bool noZeros)
 	{
-		byte[] bigint = new byte[1];
+		byte[] buffer = new byte[1];
 		RNGCryptoServiceProvider generator = new RNGCryptoServiceProvider();
 
 		if (noZeros)
 		{
-			generator.GetNonZeroBytes(bigint);
+			generator.GetNonZeroBytes(buffer);
 		}
 		else
 		{
-			generator.GetBytes(bigint);
+			generator.GetBytes(buffer);
 		}
 
-		return bigint[0];
+		return buffer[0];
 
 	}
 

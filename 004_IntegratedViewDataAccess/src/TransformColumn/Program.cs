@@ -29,8 +29,7 @@ namespace TransformColumn
             char delimiter = ',';
             if (args.Length>1)
             {
-                string temp = args[1];
-                if (temp == "t") delimiter = '\t';
+                if (args[1] == "t") delimiter = '\t';
             }
 
             string myLine = "";
@@ -43,13 +42,13 @@ namespace TransformColumn
                 StreamReader sr = new StreamReader(fileName);
                 while (!String.IsNullOrEmpty(myLine = sr.ReadLine()))
                 {
-                    string[] dict = myLine.Split('=');
-                    mapping.Add(dict[0].Trim(), dict[1].Trim());
+                    string[] pair = myLine.Split('=');
+                    mapping.Add(pair[0].Trim(), pair[1].Trim());
                     if(myLine.StartsWith(">>add>>", StringComparison.OrdinalIgnoreCase))
                     {
                         //we need to add column, according to the rule supplied
-                        string[] dict1 = myLine.Substring(">>add>>".Length).Trim().Split('=');
-                        columnsToAdd.Add(dict1[0].Trim(),"");
+                        string[] addPair = myLine.Substring(">>add>>".Length).Trim().Split('=');
+                        columnsToAdd.Add(addPair[0].Trim(),"");
                         Console.WriteLine(">>> We are adding a new column");
                     }
                 }

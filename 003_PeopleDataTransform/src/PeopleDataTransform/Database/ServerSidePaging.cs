@@ -35,14 +35,14 @@ namespace Database
 
 		public ServerSidePaging(string sqlTxt, int PageSize, int PageNumber)
 		{
-			SQL Database = new SQL();
+			SQL sql = new SQL();
 
             string strCount = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by")).ToLower();
             strCount = strCount.Substring(0, 7) + "count(*)" + strCount.Substring(strCount.IndexOf(" from "));
 
             
             strCount = strCount.Replace("n'", "N'");
-            totalRecordCount = Database.ExecuteCount(strCount);
+            totalRecordCount = sql.ExecuteCount(strCount);
 
             if (totalRecordCount > 0)
             {
@@ -59,7 +59,7 @@ namespace Database
 
                 sqlTxt = sqlTxt.Replace("n'", "N'");
 
-                resultDataset = Database.ExecuteDataSet(sqlTxt);
+                resultDataset = sql.ExecuteDataSet(sqlTxt);
             }
 		}
 	}
