@@ -3,9 +3,9 @@
 
 It serves only what the project's SQL and ServerSidePaging classes send through System.Data.SqlClient:
 login (no TLS), SQL batches (result sets, row counts, errors), sp_executesql with ExecuteInsert's
-"SELECT @ID=@@IDENTITY" output, stored-procedure RPC with input and INT output parameters (run as
+"SELECT @ID=SCOPE_IDENTITY()" output, stored-procedure RPC with input and INT output parameters (run as
 PostgreSQL functions with OUT parameters), and SqlBulkCopy's sequence. It translates only what the
-project's own code writes in T-SQL: N'...' literals, SELECT @ID=@@IDENTITY and bulk copy's bracketed
+project's own code writes in T-SQL: N'...' literals, SELECT @ID=SCOPE_IDENTITY() and bulk copy's bracketed
 names; every other statement goes on as written.
 
     /usr/bin/python3 tds_server.py --port 14330 --pg "host=127.0.0.1 port=55432 user=postgres dbname=eaapps"
@@ -347,13 +347,17 @@ class Session(socketserver.BaseRequestHandler):
         try:
             if proc is None:
                 sql = translate(params[0][3])
-                identity = re.search(r";\s*select\s+(@\w+)\s*=\s*@@identity\s*$", sql, re.I)
+                identity = re.search(r";\s*select\s+(@\w+)\s*=\s*scope_identity\(\)\s*$", sql, re.I)
                 if identity:
                     sql = sql[:identity.start()]
                 for statement in split_statements(sql):
                     self.run(statement)
                 if identity:
-                    outputs[identity.group(1).lower()] = self.run("select lastval()").fetchone()[0]
+                    # the value that this insert gave its own table's identity, not one that a trigger gave another table
+                    table = re.match(r"\s*insert\s+into\s+([^\s(]+)", sql, re.I).group(1).replace("[", "").replace("]", "")
+                    outputs[identity.group(1).lower()] = self.run(
+                        "select currval(s) from (select pg_get_serial_sequence(%s, attname) s from pg_attribute"
+                        " where attrelid = %s::regclass and attnum > 0) c where s is not null", [table, table]).fetchone()[0]
             else:
                 inputs = [(p[0].lstrip("@"), p[3]) for p in params if not p[1] & 0x01]
                 call = "select * from %s(%s)" % (proc.replace("[", "").replace("]", ""), ", ".join("%s => %%s" % n for n, _ in inputs))

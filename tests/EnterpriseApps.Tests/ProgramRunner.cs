@@ -15,6 +15,13 @@ namespace EnterpriseApps.Tests
             return dir;
         }
 
+        /// <summary>True when no handle of this process holds the file open: Mono refuses an exclusive open while one does.</summary>
+        public static bool IsReleased(string path)
+        {
+            try { using (File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) return true; }
+            catch (IOException) { return false; }
+        }
+
         /// <param name="unicode">the program sets Console.OutputEncoding to Unicode</param>
         public static string Run(string exe, string workDir, bool unicode, params string[] args)
         {

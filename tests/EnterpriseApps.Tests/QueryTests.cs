@@ -19,6 +19,8 @@ namespace EnterpriseApps.Tests
             add("Name", "=", "O'Neil", "OR");
             add("State", "in", "(1,2)", "AND");
             add("Mgr", "in", "N'null'", "AND");
+            add("Boss", "=", "null", "AND");
+            add("Rate", ">", 2.5, "AND");
             add("Note", "like", "%%", "AND");   // an empty pattern adds nothing
             add("Skip", "=", "", "AND");        // nor does an empty value
             add("Big", "=", 9L, "AND");
@@ -28,10 +30,19 @@ namespace EnterpriseApps.Tests
             return output();
         }
 
-        private const string Where = "(ID > 10) OR (Name = 'O''Neil') AND (State in (1,2)) AND (Mgr IS NULL) AND (Big = 9) AND (Small = 3) AND (Key = '00000000-0000-0000-0000-000000000000')";
+        private const string Where = "(ID > 10) OR (Name = 'O''Neil') AND (State in (1,2)) AND (Mgr IS NULL) AND (Boss IS NULL) AND (Rate > 2.5) AND (Big = 9) AND (Small = 3) AND (Key = '00000000-0000-0000-0000-000000000000')";
+
+        // a SQL literal reads the same whatever the culture: no decimal comma, no day-first date
+        private static void InGermanCulture(Action action)
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { action(); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
 
         [Fact]
-        public void DBQueryBuildsWhereClauseInEveryPart()
+        public void DBQueryBuildsWhereClauseInEveryPart() => InGermanCulture(() =>
         {
             var q1 = new CaltaFen.Database.DBQuery();
             Assert.Equal(Where, BuildWhere(q1.AddParameter, () => q1.OutputString).Trim());
@@ -52,7 +63,7 @@ namespace EnterpriseApps.Tests
             Assert.Equal("(a AND b)", CaltaFen.Database.DBQuery.MergeQuery("a", "b", true));
             Assert.Equal("(a OR b)", Database.DBQuery.MergeQuery("a", "b", false));
             Assert.Equal("(a OR b)", WELTADOR.AppFramework.Sys.Database.DBQuery.MergeQuery("a", "b", false));
-        }
+        });
 
         private static void CheckChkInput(Func<object, string> chk)
         {
@@ -62,8 +73,7 @@ namespace EnterpriseApps.Tests
             Assert.Equal("1", chk(true));
             Assert.Equal("0", chk(false));
             Assert.Equal("''", chk(DateTime.MinValue));
-            DateTime d = new DateTime(2020, 1, 2);
-            Assert.Equal("'" + d + "'", chk(d));
+            Assert.Equal("'2020-01-02T13:04:05'", chk(new DateTime(2020, 1, 2, 13, 4, 5)));
             Assert.Equal("N'9'", chk(9L));
             Assert.Equal("", chk(null));
         }
@@ -75,10 +85,11 @@ namespace EnterpriseApps.Tests
             Assert.False(toBool(DBNull.Value));
             Assert.Equal(DateTime.MinValue, toDateTime(DBNull.Value));
             Assert.Equal(7, toInt(7));
+            Assert.Equal(7, toInt(7L));   // a bigint column
         }
 
         [Fact]
-        public void DBChkInputFormatsEachTypeAndDBRtnReadsNulls()
+        public void DBChkInputFormatsEachTypeAndDBRtnReadsNulls() => InGermanCulture(() =>
         {
             CheckChkInput(new Sql001("CONSTR##Server=x").DBChkInput);
             CheckChkInput(new Sql003("CONSTR##Server=x").DBChkInput);
@@ -90,7 +101,7 @@ namespace EnterpriseApps.Tests
             var s3 = new Sql003("CONSTR##Server=x");
             CheckRtn(s3.DBRtnInt, s3.DBRtnBool, s3.DBRtnDateTime);
             CheckRtn(DBUtil004.DBRtnInt, DBUtil004.DBRtnBool, DBUtil004.DBRtnDateTime);
-        }
+        });
 
         private static NameValueCollection Values()
         {

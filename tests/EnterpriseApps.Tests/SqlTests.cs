@@ -81,11 +81,14 @@ namespace EnterpriseApps.Tests
             Assert.Equal(3, page.Tables[0].Rows.Count);
             Assert.Equal("Mixed", page.Tables[0].Rows[0]["tag"]);
 
-            dynamic p = paging("select name, val from " + t + " where name <> N'BOB' order by val desc", 3, 1);
+            // literals keep their case and their last letter: left() gives case-sensitive text
+            string notBob = "select name, val, N'Bin Ann' as tag from " + t + " where left(name, 1) <> N'B' order by val desc";
+            dynamic p = paging(notBob, 3, 1);
             Assert.Equal(4, (int)p.TotalRecordCount);
             Assert.Equal(3, ((DataSet)p.ResultDataset).Tables[0].Rows.Count);
             Assert.Equal(50, ((DataSet)p.ResultDataset).Tables[0].Rows[0]["val"]);
-            p = paging("select name, val from " + t + " where name <> N'BOB' order by val desc", 3, 2);
+            Assert.Equal("Bin Ann", ((DataSet)p.ResultDataset).Tables[0].Rows[0]["tag"]);
+            p = paging(notBob, 3, 2);
             Assert.Equal(1, ((DataSet)p.ResultDataset).Tables[0].Rows.Count);
             Assert.Equal("Ann", ((DataSet)p.ResultDataset).Tables[0].Rows[0]["name"]);
             p = paging("select val from " + t + " where val > 20 order by val", 2, 1);   // the select list recurs in the query
@@ -97,6 +100,26 @@ namespace EnterpriseApps.Tests
             Assert.Throws<SqlException>(() => { constrSql.ExecuteCount("select count(*) from " + t + "_missing"); });
             Assert.Throws<SqlException>(() => { constrSql.ExecuteDetail("select * from " + t + "_missing"); });
             Assert.Equal(1, (int)constrSql.ExecuteScalarInt("select 1"));
+
+            // the id of the inserted row, not the one that its trigger gave a row of another table
+            sql.ExecuteNonQuery("drop table if exists " + t + "_log; create table " + t + "_log (id serial primary key, note text); select setval('" + t + "_log_id_seq', 500)");
+            sql.ExecuteNonQuery("create or replace function " + t + "_logged() returns trigger as 'begin insert into " + t + "_log (note) values (new.name); return new; end' language plpgsql");
+            sql.ExecuteNonQuery("create trigger " + t + "_logged after insert on " + t + " for each row execute function " + t + "_logged()");
+            Assert.Equal(4, (int)sql.ExecuteInsert("insert into " + t + " (name, val) values (N'Fay', 60)"));
+            Assert.Equal(501, (int)sql.ExecuteScalarInt("select max(id) from " + t + "_log"));
+        }
+
+        [Fact]
+        public void BrokenConfigIsReleased()
+        {
+            string config = Path.Combine(ProgramRunner.NewFolder(), "database.config");
+            File.WriteAllText(config, "<DatabaseProvider defaultProvider=\"Main\"><Provider name=\"Main\" type=\"SQL\"");
+            foreach (Action read in new Action[] { () => new CaltaFen.Database.SQL("", config), () => new Database.SQL("", config),
+                () => new WELTADOR.AppFramework.Sys.Database.SQL("", config) })
+            {
+                Assert.ThrowsAny<System.Xml.XmlException>(read);
+                Assert.True(ProgramRunner.IsReleased(config));
+            }
         }
 
         [Fact]

@@ -44,9 +44,8 @@ namespace CaltaFen.Database
         {
             SQL db = new SQL();
 
-            string totalCountSql = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by")).ToLower();
-            totalCountSql = totalCountSql.Substring(0, 7) + "count(*)" + totalCountSql.Substring(totalCountSql.IndexOf(" from "));
-            totalCountSql = totalCountSql.Replace("n'", "N'");
+            string totalCountSql = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by"));
+            totalCountSql = totalCountSql.Substring(0, 7) + "count(*)" + totalCountSql.Substring(totalCountSql.ToLower().IndexOf(" from "));
             totalRecordCount = db.ExecuteCount(totalCountSql);
 
             if (totalRecordCount > 0)
@@ -59,10 +58,10 @@ namespace CaltaFen.Database
                     End = totalRecordCount;
                 }
 
-                sqlTxt = sqlTxt.ToLower().TrimStart(new char[] { }).TrimEnd(new char[] { });
+                sqlTxt = sqlTxt.TrimStart(new char[] { }).TrimEnd(new char[] { });
 
                 //replace 'select' with 'select ROW_NUMBER() over([Order By]) as RowNumber, '
-                int byPosition = sqlTxt.LastIndexOf("order by");
+                int byPosition = sqlTxt.ToLower().LastIndexOf("order by");
                 string order = sqlTxt.Substring(byPosition, sqlTxt.Length - byPosition);
 
                 //remove 'order by'
@@ -72,7 +71,6 @@ namespace CaltaFen.Database
                 sqlTxt = sqlTxt.Insert(7, "row_number() over (" + order + ") as RowNumber,");
 
                 sqlTxt = "with PagedDataset as (" + sqlTxt + ") select * from PagedDataset where RowNumber between " + Start.ToString() + " and " + End + " order by RowNumber ASC";
-                sqlTxt = sqlTxt.Replace("n'", "N'");
                 resultDataset = db.ExecuteDataSet(sqlTxt);
             }
         }

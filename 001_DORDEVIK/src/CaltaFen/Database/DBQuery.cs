@@ -41,7 +41,7 @@ namespace CaltaFen.Database
 				if (tempFieldValue != "()" && tempFieldValue != "'%%'")
 				{
 					//treatment of NULL value
-					if (tempFieldValue.ToLower() == "n'null'")
+					if (tempFieldValue.ToLower() == "'null'" || tempFieldValue.ToLower() == "n'null'")
 					{
 						Opr = "IS";
 						tempFieldValue = "NULL";
@@ -117,21 +117,21 @@ namespace CaltaFen.Database
 				switch (InputValue.GetType().ToString()) 
 				{
 					case "System.Single" :
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Float" :
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Decimal" :
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Double" :
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Int16" :
 					case "System.Int64" :
 					case "System.Int32" :
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Guid" :
 					case "System.String" : 
@@ -158,7 +158,7 @@ namespace CaltaFen.Database
 						DateTime MinDateTime = Convert.ToDateTime("1/1/0001 12:00:00 AM");
 						if( DateTime.Compare(Convert.ToDateTime(InputValue), MinDateTime) != 0 ) 
 						{
-							tempStr = "'" + InputValue.ToString() + "'";
+							tempStr = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
 						} 
 						else 
 						{

@@ -52,7 +52,7 @@ namespace CaltaFen.Database
 			{	
 				XMLFilePath = Path.Combine(Directory.GetCurrentDirectory(), "database.config"); //Default path
 			}
-			XmlTextReader xmlreader = new XmlTextReader(XMLFilePath); //Gets file name
+			using XmlTextReader xmlreader = new XmlTextReader(XMLFilePath); //Gets file name
 			xmlreader.XmlResolver = null;
 
 			//================
@@ -274,7 +274,7 @@ namespace CaltaFen.Database
 		public int ExecuteInsert(string SqlTxt)
 		{
 			//Appends SQL string
-			SqlTxt = SqlTxt + ";SELECT @ID=@@IDENTITY";
+			SqlTxt = SqlTxt + ";SELECT @ID=SCOPE_IDENTITY()";
 
 			int DBRtnValue;
 			//================
@@ -576,19 +576,19 @@ namespace CaltaFen.Database
 				switch (InputValue.GetType().ToString())
 				{
 					case "System.Single":
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Float":
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Decimal":
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Double":
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.Int32":
-						tempStr = InputValue.ToString();
+						tempStr = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "System.String":
 						tempStr = "N'" + InputValue.ToString().Replace("'", "''") + "'" ;
@@ -607,7 +607,7 @@ namespace CaltaFen.Database
 						DateTime MinDateTime = Convert.ToDateTime("1/1/0001 12:00:00 AM");
 						if( DateTime.Compare(Convert.ToDateTime(InputValue), MinDateTime) != 0 )
 						{
-							tempStr = "'" + InputValue.ToString() + "'";
+							tempStr = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
 						} 
 						else 
 						{
@@ -685,7 +685,7 @@ namespace CaltaFen.Database
 			int tempInt = 0 ;
 			if(DBValue != null && DBValue != DBNull.Value)
 			{
-                tempInt = (int)DBValue;
+                tempInt = Convert.ToInt32(DBValue);
 			}
 			return tempInt;
 		}

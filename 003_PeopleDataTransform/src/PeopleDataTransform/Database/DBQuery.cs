@@ -63,7 +63,7 @@ namespace Database
 
                 if (outputvalue != "()" && outputvalue != "'%%'")
                 {
-                    if (outputvalue.ToLower() == "n'null'")
+                    if (outputvalue.ToLower() == "'null'" || outputvalue.ToLower() == "n'null'")
                     {
                         Opr = "IS";
                         outputvalue = "NULL";
@@ -169,7 +169,7 @@ namespace Database
                     case "System.Int16":
                     case "System.Int64":
                     case "System.Int32":
-                        ReturnValue = InputValue.ToString();
+                        ReturnValue = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "System.Guid":
                     case "System.String":
@@ -189,7 +189,7 @@ namespace Database
                         DateTime StandardDateTime = Convert.ToDateTime("1/1/0001 12:00:00 AM");
                         if (DateTime.Compare(Convert.ToDateTime(InputValue), StandardDateTime) != 0)
                         {
-                            ReturnValue = "'" + InputValue.ToString() + "'";
+                            ReturnValue = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
                         }
                         else
                         {

@@ -61,7 +61,7 @@ namespace Database
                 XMLFilePath = Path.Combine(Directory.GetCurrentDirectory(), "database.config");
             }
 
-            XmlTextReader reader = new XmlTextReader(XMLFilePath);
+            using XmlTextReader reader = new XmlTextReader(XMLFilePath);
             string currentNodeName;
             string currentProviderName = "";
             string connstr = "";
@@ -202,7 +202,7 @@ namespace Database
         }
         public int ExecuteInsert(string SqlTxt)
         {
-            SqlTxt = SqlTxt + ";SELECT @ID=@@IDENTITY";
+            SqlTxt = SqlTxt + ";SELECT @ID=SCOPE_IDENTITY()";
             int LastInsertID;
             using SqlConnection myConnection = new SqlConnection(DBConnectionString);
             SqlCommand myCommand = new SqlCommand(SqlTxt, myConnection);
@@ -430,7 +430,7 @@ namespace Database
                     case "System.Decimal":
                     case "System.Double":
                     case "System.Int32":
-                        ReturnValue = InputValue.ToString();
+                        ReturnValue = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "System.String":
                         if (InputValue.ToString() != null) ReturnValue = "N'" + InputValue.ToString().Replace("'", "''") + "'";
@@ -449,7 +449,7 @@ namespace Database
                         DateTime StandardDateTime = System.Convert.ToDateTime("1/1/0001 12:00:00 AM");
                         if (DateTime.Compare(System.Convert.ToDateTime(InputValue), StandardDateTime) != 0)
                         {
-                            ReturnValue = "'" + InputValue.ToString() + "'";
+                            ReturnValue = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
                         }
                         else
                         {
@@ -513,7 +513,7 @@ namespace Database
         public int DBRtnInt(Object DBValue)
         {
             int ReturnValue = 0;
-            if (DBValue != null && DBValue != DBNull.Value) ReturnValue = (int)DBValue;
+            if (DBValue != null && DBValue != DBNull.Value) ReturnValue = Convert.ToInt32(DBValue);
             return ReturnValue;
         }
 

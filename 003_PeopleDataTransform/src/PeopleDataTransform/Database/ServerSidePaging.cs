@@ -37,11 +37,10 @@ namespace Database
 		{
 			SQL sql = new SQL();
 
-            string strCount = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by")).ToLower();
-            strCount = strCount.Substring(0, 7) + "count(*)" + strCount.Substring(strCount.IndexOf(" from "));
+            string strCount = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf("order by"));
+            strCount = strCount.Substring(0, 7) + "count(*)" + strCount.Substring(strCount.ToLower().IndexOf(" from "));
 
             
-            strCount = strCount.Replace("n'", "N'");
             totalRecordCount = sql.ExecuteCount(strCount);
 
             if (totalRecordCount > 0)
@@ -50,14 +49,13 @@ namespace Database
                 int StartRow = EndRow - PageSize + 1;
                 if (EndRow > totalRecordCount) EndRow = totalRecordCount;
 
-                sqlTxt = sqlTxt.ToLower().TrimStart().TrimEnd();
-                int orderByStartPoint = sqlTxt.LastIndexOf("order by");
+                sqlTxt = sqlTxt.TrimStart().TrimEnd();
+                int orderByStartPoint = sqlTxt.ToLower().LastIndexOf("order by");
                 string orderBySubstring = sqlTxt.Substring(orderByStartPoint, sqlTxt.Length - orderByStartPoint);
                 sqlTxt = sqlTxt.Remove(orderByStartPoint);
                 sqlTxt = sqlTxt.Insert(7, "row_number() over (" + orderBySubstring + ") as RowNumber,");
                 sqlTxt = "with PagedDataset as (" + sqlTxt + ") select * from PagedDataset where RowNumber between " + StartRow.ToString() + " and " + EndRow + " order by RowNumber ASC";
 
-                sqlTxt = sqlTxt.Replace("n'", "N'");
 
                 resultDataset = sql.ExecuteDataSet(sqlTxt);
             }

@@ -44,7 +44,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
                 dr["FieldName"] = FieldName;
                 if (Str_FieldValue != "()" && Str_FieldValue != "'%%'")
                 {
-                    if (Str_FieldValue.ToLower() == "n'null'")
+                    if (Str_FieldValue.ToLower() == "'null'" || Str_FieldValue.ToLower() == "n'null'")
                     {
                         Opr = "IS";
                         Str_FieldValue = "NULL";
@@ -119,7 +119,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
                     case "System.Int16":
                     case "System.Int64":
                     case "System.Int32":
-                        returnValue = InputValue.ToString();
+                        returnValue = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "System.Guid":
                     case "System.String":
@@ -142,7 +142,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
                         DateTime dt = System.Convert.ToDateTime("1/1/0001 12:00:00 AM");
                         if (DateTime.Compare(System.Convert.ToDateTime(InputValue), dt) != 0)
                         {
-                            returnValue = "'" + InputValue.ToString() + "'";
+                            returnValue = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
                         }
                         else
                         {

@@ -71,7 +71,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
         public static int DBRtnInt (object DBValue) {
            int ReturnValue = 0;
            if (DBValue != null && DBValue != DBNull.Value) {
-                  ReturnValue = (int) DBValue; 
+                  ReturnValue = Convert.ToInt32(DBValue);
            }
            return ReturnValue;
         }
@@ -96,7 +96,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
                     case "System.Decimal":
                     case "System.Double":
                     case "System.Int32":
-                        returnValue = InputValue.ToString();
+                        returnValue = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "System.String":
                         if (InputValue.ToString() != null)
@@ -115,7 +115,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
                         DateTime dt = System.Convert.ToDateTime ("1/1/0001 12:00:00 AM");
                         
                         if(DateTime.Compare(System.Convert.ToDateTime(InputValue), dt) != 0) {
-                            returnValue = "'" + InputValue.ToString() + "'";
+                            returnValue = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
                         } else {
                             returnValue = "''";
                         }

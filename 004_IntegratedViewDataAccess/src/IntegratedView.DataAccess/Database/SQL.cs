@@ -67,7 +67,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
                 }
 
                 //2. XmlFile method
-                System.Xml.XmlTextReader dbConfigReader = new System.Xml.XmlTextReader(filePath);
+                using System.Xml.XmlTextReader dbConfigReader = new System.Xml.XmlTextReader(filePath);
                 dbConfigReader.XmlResolver = null;
                 string tagName;
                 string dbProviderNameTemp;
@@ -113,7 +113,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
                     case "System.Decimal":
                     case "System.Double":
                     case "System.Int32":
-                        returnValue = InputValue.ToString();
+                        returnValue = Convert.ToString(InputValue, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "System.String":
                         if (InputValue.ToString() != null)
@@ -131,7 +131,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
                     case "System.DateTime":
                         DateTime dt = System.Convert.ToDateTime("1/1/0001 12:00:00 AM");
                         if (DateTime.Compare(System.Convert.ToDateTime(InputValue), dt) != 0) {
-                            returnValue = "'" + InputValue.ToString() + "'";
+                            returnValue = "'" + Convert.ToDateTime(InputValue).ToString("s") + "'";
                         } else {
                             returnValue = "''";
                         }
@@ -254,7 +254,7 @@ namespace WELTADOR.AppFramework.Sys.Database  {
         /// <param name="SqlTxt"></param>
         /// <returns></returns>
         public int ExecuteInsert(string SqlTxt) {
-            SqlTxt = SqlTxt + ";SELECT @ID=@@IDENTITY";
+            SqlTxt = SqlTxt + ";SELECT @ID=SCOPE_IDENTITY()";
             int returnValue;
             using SqlConnection objConn = new SqlConnection(DBConnectionString);
             SqlCommand objCmd = new SqlCommand(SqlTxt, objConn);

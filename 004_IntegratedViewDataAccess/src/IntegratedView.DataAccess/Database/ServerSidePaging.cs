@@ -32,9 +32,8 @@ namespace WELTADOR.AppFramework.Sys.Database
 
             //Get Count
             // need to get from count(*)
-            string countSql = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf ("order by")).ToLower();            
-            countSql = countSql.Substring(0, 7) + "count(*)" + countSql.Substring(countSql.IndexOf(" from "));
-            countSql = countSql.Replace("n'", "N'");
+            string countSql = sqlTxt.Remove(sqlTxt.ToLower().LastIndexOf ("order by"));            
+            countSql = countSql.Substring(0, 7) + "count(*)" + countSql.Substring(countSql.ToLower().IndexOf(" from "));
             totalRecordCount = sql.ExecuteCount(countSql);
             
             if (totalRecordCount > 0)
@@ -48,15 +47,14 @@ namespace WELTADOR.AppFramework.Sys.Database
                 //Ensure End Row is Always Less or equal too total record count
                 if (EndRow > totalRecordCount) EndRow = totalRecordCount;
 
-                sqlTxt = sqlTxt.ToLower().TrimStart(new char[] { }).TrimEnd(new char[] { });
-                int ob = sqlTxt.LastIndexOf("order by");
+                sqlTxt = sqlTxt.TrimStart(new char[] { }).TrimEnd(new char[] { });
+                int ob = sqlTxt.ToLower().LastIndexOf("order by");
                 string obClause = sqlTxt.Substring(ob, sqlTxt.Length - ob);
                 sqlTxt = sqlTxt.Remove(ob);
                 sqlTxt = sqlTxt.Insert(7, "row_number() over (" + obClause + ") as RowNumber,");
 
                 sqlTxt = "with PagedDataset as (" + sqlTxt + ") select * from PagedDataset where RowNumber between " + Startrow + " and " + EndRow + " order by RowNumber ASC";           
             //Execute and Load Dataset
-                sqlTxt = sqlTxt.Replace("n'", "N'");
                 resultDataset = sql.ExecuteDataSet(sqlTxt);
             }
 
