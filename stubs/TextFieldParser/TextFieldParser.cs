@@ -8,7 +8,7 @@ using CsvHelper.Configuration;
 
 namespace Microsoft.VisualBasic.FileIO
 {
-    public class TextFieldParser
+    public class TextFieldParser : System.IDisposable
     {
         private readonly TextReader reader;
         private CsvParser parser;
@@ -76,6 +76,11 @@ namespace Microsoft.VisualBasic.FileIO
         public void Close()
         {
             reader.Dispose();
+        }
+
+        public void Dispose()
+        {
+            Close();
         }
     }
 }

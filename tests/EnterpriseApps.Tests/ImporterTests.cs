@@ -39,6 +39,10 @@ namespace EnterpriseApps.Tests
             Assert.Equal("Lee, Ann", t3.Rows[0]["Name"]);
             Assert.Equal("Bob", t3.Rows[1]["Name"]);
 
+            File.WriteAllText(file, "Id,Name\n1,Ann,extra\n");   // more fields than columns: the file is released all the same
+            Assert.ThrowsAny<System.ArgumentException>(() => new Database.DataImporter().ParseCSV(file));
+            Assert.True(ProgramRunner.IsReleased(file));
+
             File.WriteAllText(file, "Id;Name\n1;\"Lee; Ann\"\n2;Bob\n");
             DataTable t4 = new WELTADOR.AppFramework.Sys.Database.DataImporter().ParseCSV(file, ';');
             Assert.Equal(2, t4.Rows.Count);

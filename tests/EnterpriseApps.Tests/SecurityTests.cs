@@ -29,6 +29,11 @@ namespace EnterpriseApps.Tests
             Assert.NotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(enc));
             EncDec.Decrypt(enc, back, "file-key");
             Assert.Equal(File.ReadAllText(plain), File.ReadAllText(back));
+
+            // a wrong password fails on the padding; both files are released all the same
+            Assert.ThrowsAny<System.Security.Cryptography.CryptographicException>(() => EncDec.Decrypt(enc, back, "other-key"));
+            Assert.True(ProgramRunner.IsReleased(enc));
+            Assert.True(ProgramRunner.IsReleased(back));
         }
 
         private static string SafeDecrypt(string cipher, string password)

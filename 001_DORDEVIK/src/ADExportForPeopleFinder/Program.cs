@@ -97,7 +97,8 @@ namespace AD2PeopleFinderImport
                     else
                         entry = new DirectoryEntry("LDAP://" + DomainController + "/" + sPath);
                 }
-                DirectorySearcher searcher = new DirectorySearcher(entry);
+                using DirectoryEntry searchRoot = entry;
+                using DirectorySearcher searcher = new DirectorySearcher(entry);
 
                 searcher.PropertiesToLoad.Add("sn");
                 searcher.PropertiesToLoad.Add("givenName");
@@ -117,7 +118,7 @@ namespace AD2PeopleFinderImport
 
                 searcher.Filter = LDAPFilter;
                 searcher.PageSize = 99999;
-                SearchResultCollection searchResults = searcher.FindAll();
+                using SearchResultCollection searchResults = searcher.FindAll();
 
                 int ii = 1;
                 if (null != searchResults)
@@ -171,7 +172,7 @@ namespace AD2PeopleFinderImport
                                         {
 
                                             string imagePath = Path.Combine(photoPath, userMail + ".jpg");
-                                            var image = Image.FromStream(memPhoto);
+                                            using var image = Image.FromStream(memPhoto);
                                             image.Save(imagePath, ImageFormat.Jpeg);
                                             try
                                             {

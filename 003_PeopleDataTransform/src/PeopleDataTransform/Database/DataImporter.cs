@@ -17,7 +17,7 @@ namespace Database
         public DataTable ParseCSV(string strFileName)
         {
             DataTable dt = new DataTable();
-            TextFieldParser parser = new TextFieldParser(strFileName);
+            using TextFieldParser parser = new TextFieldParser(strFileName);
             parser.CommentTokens = new string[] { "#" };
             parser.SetDelimiters(new string[] { "," });
             parser.HasFieldsEnclosedInQuotes = true;
@@ -74,7 +74,7 @@ namespace Database
                 ExtProp = "Excel 12.0;" + hdr + ";IMEX=1"; //for above excel 2007
             }
             cn.Add("Extended Properties", ExtProp);
-            OleDbConnection con = new OleDbConnection(cn.ToString());
+            using OleDbConnection con = new OleDbConnection(cn.ToString());
             con.Open();
             DataTable dtSchema = con.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
             string tableName = dtSchema.Rows[0].Field<string>("TABLE_NAME"); //get first table name
@@ -94,7 +94,7 @@ namespace Database
         /// <param name="strFilePath">output csv filename with path</param>
         public static void ExportToCSV(DataTable dt, string strFilePath)
         {
-            StreamWriter sw = new StreamWriter(strFilePath, false);
+            using StreamWriter sw = new StreamWriter(strFilePath, false);
             //headers    
             int columncount = dt.Columns.Count;
             for (int i = 0; i < columncount; i++)

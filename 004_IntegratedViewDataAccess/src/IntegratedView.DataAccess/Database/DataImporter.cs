@@ -76,7 +76,7 @@ namespace WELTADOR.AppFramework.Sys.Database {
 
         public static void ExportToCSV(DataTable dt, string strFilePath)
         {
-            StreamWriter sw = new StreamWriter(strFilePath, false);
+            using StreamWriter sw = new StreamWriter(strFilePath, false);
             //headers   
             int iColCount = dt.Columns.Count;
             for (int i = 0; i < iColCount; i++)

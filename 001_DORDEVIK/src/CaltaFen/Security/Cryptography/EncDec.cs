@@ -47,8 +47,8 @@ namespace CaltaFen.Security.Cryptography
 
 		public static void Encrypt(string fileIn, string fileOut, string Password)
 		{ 
-			FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-			FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
+			using FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
+			using FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
 			PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, Salt);
 			Rijndael alg = Rijndael.Create();
 			alg.Key = pdb.GetBytes(32);
@@ -104,8 +104,8 @@ namespace CaltaFen.Security.Cryptography
 
 		public static void Decrypt(string fileIn, string fileOut, string Password)
 		{ 
-			FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-			FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
+			using FileStream fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
+			using FileStream fsOut = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
 			PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, Salt);
 			Rijndael alg = Rijndael.Create();
 			alg.Key = pdb.GetBytes(32);
