@@ -83,6 +83,27 @@ namespace EnterpriseApps.Tests
                 Assert.Contains("X-MailFrom: noreply@localhost", Received(subject));
         }
 
+        [Fact]
+        public void EmailNotificationReadsClosedMailServerTagAndFailsOnMissingAttachment()
+        {
+            File.WriteAllText(Path.Combine(EnterFolder(), "email.config"),
+                "<EmailSettings><MailServer smtpServer=\"127.0.0.1\" fromName=\"sender@example.test\" toName=\"a@example.test\"></MailServer></EmailSettings>");
+            string s1 = "c001-" + Guid.NewGuid(), s2 = "c002-" + Guid.NewGuid(), s3 = "c003-" + Guid.NewGuid();
+            new Util001.EmailNotification { Subject = s1, AttachmentFileList = Attachment() + ", " + Attachment() }.Send();
+            new Util002.EmailNotification { Subject = s2, AttachmentFileList = Attachment() + ", " + Attachment() }.Send();
+            new global::Utility.EmailNotification { Subject = s3, AttachmentFileList = Attachment() + ", " + Attachment() }.Send();
+            foreach (string subject in new[] { s1, s2, s3 })
+                Assert.Contains("X-MailFrom: sender@example.test", Received(subject));
+
+            // no mail goes out without the attachment
+            string missing = Path.Combine(ProgramRunner.NewFolder(), "missing.txt");
+            foreach (Func<string, Action> send in new Func<string, Action>[] {
+                list => new Util001.EmailNotification { Subject = "m001", AttachmentFileList = list }.Send,
+                list => new Util002.EmailNotification { Subject = "m002", AttachmentFileList = list }.Send,
+                list => new global::Utility.EmailNotification { Subject = "m003", AttachmentFileList = list }.Send })
+                Assert.Throws<FileNotFoundException>(send(Attachment() + "," + missing));
+        }
+
         private static string Jpeg(string dir, string name)
         {
             string file = Path.Combine(dir, name);

@@ -58,6 +58,14 @@ namespace EnterpriseApps.Tests
         }
 
         [Fact]
+        public void RemoveWhiteSpaceCollapsesEveryDoubleSpace()
+        {
+            Assert.Equal(" a b", Util001.RemoveWhiteSpace("  a   b"));
+            Assert.Equal(" a b", Util002.RemoveWhiteSpace("  a   b"));
+            Assert.Equal(" a b", global::Utility.RemoveWhiteSpace("  a   b"));
+        }
+
+        [Fact]
         public void Helpers001()
         {
             CheckHelpers(Util001.ToInt, Util001.ToBool, Util001.ToBool, Util001.DateDiff, Util001.ToDurationStr,

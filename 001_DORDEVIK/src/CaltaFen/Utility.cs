@@ -743,7 +743,7 @@ namespace CaltaFen
         {
             if (str.Length > 0)
             {
-                while (str.IndexOf("  ") > 0)
+                while (str.IndexOf("  ") >= 0)
                 {
                     str = str.Replace("  ", " ");
                 }
@@ -1044,11 +1044,11 @@ namespace CaltaFen
             {
                 //get the setting from the email.config file
                 string fileName = Path.Combine(Directory.GetCurrentDirectory(), "email.config");
-                var xtr = new XmlTextReader(fileName);
+                using var xtr = new XmlTextReader(fileName);
                 xtr.XmlResolver = null;
                 while (xtr.Read())
                 {
-                    if (xtr.Name == "MailServer")
+                    if (xtr.Name == "MailServer" && xtr.NodeType == XmlNodeType.Element)
                     {
                         smtpServer = xtr.GetAttribute("smtpServer");
                         fromName = xtr.GetAttribute("fromName");
@@ -1071,8 +1071,8 @@ namespace CaltaFen
                 cc = Utility.CleanEmailList(cc);
                 cc = Utility.RemoveDups(cc, ";");
 
-                SmtpClient smtpClient = new SmtpClient(smtpServer);
-                MailMessage mail = new MailMessage();
+                using SmtpClient smtpClient = new SmtpClient(smtpServer);
+                using MailMessage mail = new MailMessage();
 
                 //Setting up the addresses...
                 mail.From = new MailAddress(fromName);
@@ -1101,15 +1101,8 @@ namespace CaltaFen
                 {
                     foreach (string s in attachmentFileList.Split(','))
                     {
-                        try
-                        {
-                            //Make sure it's valid file
-                            mail.Attachments.Add(new Attachment(s));
-                        }
-                        catch
-                        {
-
-                        }
+                        //a missing or unreadable file fails the send
+                        mail.Attachments.Add(new Attachment(s.Trim()));
                     }
                 }
                 //Sending email...

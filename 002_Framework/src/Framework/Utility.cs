@@ -1009,11 +1009,11 @@ namespace CaltaFen.Framework
             {
                 string ConfigFile = Path.Combine(Directory.GetCurrentDirectory(), "email.config");
 
-                XmlTextReader reader = new XmlTextReader(ConfigFile);
+                using XmlTextReader reader = new XmlTextReader(ConfigFile);
                 reader.XmlResolver = null;
                 while (reader.Read())
                 {
-                    if (reader.Name == "MailServer")
+                    if (reader.Name == "MailServer" && reader.NodeType == XmlNodeType.Element)
                     {
                         smtpServer = reader.GetAttribute("smtpServer");
                         fromName = reader.GetAttribute("fromName");
@@ -1036,10 +1036,10 @@ namespace CaltaFen.Framework
                 cc = RemoveDups(cc, ";");
 
 
-                SmtpClient smtp = new SmtpClient(smtpServer);
+                using SmtpClient smtp = new SmtpClient(smtpServer);
 
                 //Build Mail Message
-                MailMessage mm = new MailMessage();
+                using MailMessage mm = new MailMessage();
                 mm.From = new MailAddress(fromName);
                 foreach (string emailAddr in to.Split(';'))
                 {
@@ -1065,13 +1065,7 @@ namespace CaltaFen.Framework
                 {
                     foreach (string fileName in attachmentFileList.Split(','))
                     {
-                        try
-                        {
-                            mm.Attachments.Add(new Attachment(fileName));
-                        }
-                        catch
-                        {
-                        }
+                        mm.Attachments.Add(new Attachment(fileName.Trim()));
                     }
                 }
 

@@ -747,7 +747,7 @@ public static class Utility
 	{
 		if (str.Length > 0)
 		{
-			while (!((str.IndexOf("  ")) <= 0))
+			while (!((str.IndexOf("  ")) < 0))
 			{
 				str = str.Replace("  ", " ");
 			}
@@ -1147,11 +1147,11 @@ public static class Utility
 		{
 
 			string fileName = Path.Combine(Directory.GetCurrentDirectory(), "email.config");
-			XmlTextReader reader = new XmlTextReader(fileName);
+			using XmlTextReader reader = new XmlTextReader(fileName);
 			reader.XmlResolver = null;
 			while (reader.Read())
 			{
-				if (reader.Name == "MailServer")
+				if (reader.Name == "MailServer" && reader.NodeType == XmlNodeType.Element)
 				{
 					smtpServer = reader.GetAttribute("smtpServer");
 					fromName = reader.GetAttribute("fromName");
@@ -1174,9 +1174,9 @@ public static class Utility
 			cc = CleanEmailList(cc);
 			cc = RemoveDups(cc, ";");
 
-			var mySmtpClient = new SmtpClient(smtpServer);
+			using var mySmtpClient = new SmtpClient(smtpServer);
 
-			MailMessage message = new MailMessage();
+			using MailMessage message = new MailMessage();
 			message.From = new MailAddress(fromName);
 
 			//adding multiple user
@@ -1211,11 +1211,7 @@ public static class Utility
 			{
 				foreach (string attachment in attachmentFileList.Split(','))
 				{
-					try
-					{
-						message.Attachments.Add(new System.Net.Mail.Attachment(attachment));
-					}
-					catch { }
+					message.Attachments.Add(new System.Net.Mail.Attachment(attachment.Trim()));
 				}
 
 			}
