@@ -40,8 +40,11 @@ namespace DataFileUpload
                 if (!FileToUpload.Contains("\\"))
                      fileName = Path.Combine(ExeDir, FileToUpload);
 
-                if (String.IsNullOrEmpty(fileName))
+                if (String.IsNullOrEmpty(FileToUpload))
+                {
                     DisplayHelp();
+                    return;
+                }
                 else
                 {
                     if (!File.Exists(fileName))

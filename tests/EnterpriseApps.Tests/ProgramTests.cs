@@ -30,7 +30,7 @@ namespace EnterpriseApps.Tests
         public void TransformColumnMapsCommaAndTabInput()
         {
             string dir = ProgramRunner.NewFolder();
-            File.WriteAllText(Path.Combine(dir, "mapping.txt"), "Column1=EmpID\nColumn2 = Name\n>>add>>Country=\n");
+            File.WriteAllText(Path.Combine(dir, "mapping.txt"), "Column1=EmpID\n\nColumn2 = Name\nnot a mapping\n>>add>>Country=\n");
             File.WriteAllText(Path.Combine(dir, "people.csv"), "1,\"Lee, Ann\",Paris\n2,Bob,Rome\n");
             File.WriteAllText(Path.Combine(dir, "staff.txt"), "3\tCy Dee\tOslo\n");
 

@@ -31,6 +31,11 @@ namespace EnterpriseApps.Tests
             string dir = Folder("wrong-key");
             Assert.Contains("Error: The remote server returned an error: (403)", ProgramRunner.Run("DataFileUpload.exe", dir, true));
             Assert.Contains("Data import file not found", ProgramRunner.Run("DataFileUpload.exe", dir, true, "UploadSetting.xml", "none.csv"));
+
+            File.WriteAllText(Path.Combine(dir, "UploadSetting.xml"), File.ReadAllText(Path.Combine(dir, "UploadSetting.xml")).Replace("staff.csv", ""));
+            string help = ProgramRunner.Run("DataFileUpload.exe", dir, true);
+            Assert.Contains("Usage: DataFileUpload", help);
+            Assert.DoesNotContain(">> Sending", help);
         }
     }
 }

@@ -40,9 +40,10 @@ namespace TransformColumn
             {
                 //determine the mappings
                 StreamReader sr = new StreamReader(fileName);
-                while (!String.IsNullOrEmpty(myLine = sr.ReadLine()))
+                while ((myLine = sr.ReadLine()) != null)
                 {
                     string[] pair = myLine.Split('=');
+                    if (pair.Length < 2) continue; //a blank line or one without '=' maps nothing
                     mapping.Add(pair[0].Trim(), pair[1].Trim());
                     if(myLine.StartsWith(">>add>>", StringComparison.OrdinalIgnoreCase))
                     {
